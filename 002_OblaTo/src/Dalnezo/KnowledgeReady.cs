@@ -1,0 +1,20 @@
+using System;
+using System.Windows.Forms;
+using CMNK;
+using FTD2XX_NET;
+namespace OblaTo.Dalnezo
+{
+    /// <summary>
+    /// Carries the neuron count at the moment knowledge became ready.
+    /// </summary>
+    public class KnowledgeReady : EventArgs
+    {
+        private int ncount;
+        public KnowledgeReady(int neurons)
+        {
+            ncount = neurons;
+        }
+        public int neurons { get { return ncount; } }
+
+    }
+}
