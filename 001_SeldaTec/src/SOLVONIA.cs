@@ -2,7 +2,8 @@ using System.IO;
 
 
 namespace SeldaTec {
-    public class SOLVONIA {
+    public class CMNK {
+        public const int REG_NSR_KNN = KNN;
         private const int MAXVECLENGTH = 256;
         private const int SR = 16;
         private const int KNN = 32;
@@ -75,7 +76,7 @@ namespace SeldaTec {
             FiringN.Clear();
             SameDistN.Clear();
         }
-        public SOLVONIA(int MaxNeuronNbr) {
+        public CMNK(int MaxNeuronNbr) {
             _neuronsAvailable = MaxNeuronNbr;
             Initialize();
         }

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using OblaTo;
-using CMNK;
 using FTD2XX_NET;
 namespace OblaTo
 {

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Reflection;
 using OblaTo;
 using OblaTo.Dalnezo;
-using CMNK;
 using FTD2XX_NET;
 namespace OblaTo.Cognipat
 {

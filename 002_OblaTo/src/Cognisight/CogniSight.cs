@@ -280,7 +280,7 @@ namespace OblaTo.Cognisight
                 if (_colorSeries == ColorSeries.ColorBayer)
                 {
                     int rem;
-                    int.DivRem(value, 2, out rem);
+                    Math.DivRem(value, 2, out rem);
                     _rleft = _rleft - rem;  //Force the value of rleft to be an even numnber
                 }
                 if (_platform == Platforms.V1KU_board)
@@ -329,7 +329,7 @@ namespace OblaTo.Cognisight
                 if (_colorSeries == ColorSeries.ColorBayer)
                 {
                     int rem;
-                    int.DivRem(value, 2, out rem);
+                    Math.DivRem(value, 2, out rem);
                     _rtop = _rtop - rem;   //Force the value of rtop to be an even numnber
                 }
                 if (_platform == Platforms.V1KU_board)
@@ -370,7 +370,7 @@ namespace OblaTo.Cognisight
                 if (_rfeat == FET.SpiralBW | _rfeat == FET.SpiralBayer)
                 {
                     int rem;
-                    int.DivRem(_rwidth, 2, out rem);
+                    Math.DivRem(_rwidth, 2, out rem);
                     if (rem == 0)
                     {
                         _rwidth--;   //Force the value of rwidth to be an odd number
@@ -411,7 +411,7 @@ namespace OblaTo.Cognisight
                 if (_rfeat == FET.SpiralBW | _rfeat == FET.SpiralBayer)
                 {
                     int rem;
-                    int.DivRem(_rheight, 2, out rem);
+                    Math.DivRem(_rheight, 2, out rem);
                     if (rem == 0)
                     {
                         _rheight--;   //Force the value of rheight to be an odd number
@@ -462,12 +462,12 @@ namespace OblaTo.Cognisight
                     if (_rfeat == FET.SpiralBW | _rfeat == FET.SpiralBayer)
                     {
                         int rem;
-                        int.DivRem(_rwidth, 2, out rem);
+                        Math.DivRem(_rwidth, 2, out rem);
                         if (rem == 0)
                         {
                             _rwidth--;   //Force the value of rwidth to be an odd number
                         }
-                        int.DivRem(_rheight, 2, out rem);
+                        Math.DivRem(_rheight, 2, out rem);
                         if (rem == 0)
                         {
                             _rheight--;   //Force the value of rheight to be an odd number
@@ -671,7 +671,7 @@ namespace OblaTo.Cognisight
                 if (_colorSeries == ColorSeries.ColorBayer)
                 {
                     int rem;
-                    int.DivRem(value, 2, out rem);
+                    Math.DivRem(value, 2, out rem);
                     _aleft = _aleft - rem;  //Force the value of aleft to be an even numnber
                 }
                 if (_platform == Platforms.V1KU_board)
@@ -703,7 +703,7 @@ namespace OblaTo.Cognisight
                 if (_colorSeries == ColorSeries.ColorBayer)
                 {
                     int rem;
-                    int.DivRem(value, 2, out rem);
+                    Math.DivRem(value, 2, out rem);
                     _atop = _atop - rem;   //Force the value of atop to be an even numnber
                 }
                 if (_platform == Platforms.V1KU_board)
@@ -814,7 +814,7 @@ namespace OblaTo.Cognisight
                 if (_colorSeries == ColorSeries.ColorBayer)
                 {
                     int rem;
-                    int.DivRem(value, 2, out rem);
+                    Math.DivRem(value, 2, out rem);
                     _stepx = _stepx + rem;  //Force the value of stepx to be an even numnber
                 }
                 if (_platform == Platforms.V1KU_board)
@@ -845,7 +845,7 @@ namespace OblaTo.Cognisight
                 if (_colorSeries == ColorSeries.ColorBayer)
                 {
                     int rem;
-                    int.DivRem(value, 2, out rem);
+                    Math.DivRem(value, 2, out rem);
                     _stepy = _stepy + rem;  //Force the value of stepy to be an even numnber
                 }
                 if (_platform == Platforms.V1KU_board)
@@ -1119,22 +1119,22 @@ namespace OblaTo.Cognisight
             if (_colorSeries == ColorSeries.ColorBayer)
             {
                 // Bayer crops are aligned to even origin and size so the colour cells stay whole.
-                int.DivRem(Left, 2, out rem);
+                Math.DivRem(Left, 2, out rem);
                 Left = Left - rem;  //Force the value of _rleft to be an even numnber
-                int.DivRem(Top, 2, out rem);
+                Math.DivRem(Top, 2, out rem);
                 Top = Top - rem;   //Force the value of _rtop to be an even numnber
-                int.DivRem(Width, 2, out rem);
+                Math.DivRem(Width, 2, out rem);
                 Width = Width - rem;  //Force the value of Width to be an even numnber
-                int.DivRem(Height, 2, out rem);
+                Math.DivRem(Height, 2, out rem);
                 Height = Height - rem;   //Force the value of Height to be an even numnber
             }
 
             // The board reads columns in pairs, so the left edge and width are made even.
             if (Platform == Platforms.V1KU_board)
             {
-                int.DivRem(Left, 2, out rem);
+                Math.DivRem(Left, 2, out rem);
                 Left = Left - rem;  //Force the value of _rleft to be an even numnber
-                int.DivRem(Width, 2, out rem);
+                Math.DivRem(Width, 2, out rem);
                 Width = Width - rem;  //Force the value of Width to be an even numnber
             }
 
@@ -1230,7 +1230,7 @@ namespace OblaTo.Cognisight
             {
                 Image2D = display.BufferToBitmap(Vector, _colorSeries, _hb, _vb, Zoom2D);
             }
-            if (_rfeat == FET.SubSampleMono)
+            if (_rfeat == FET.SubSampleBW)
             {
                 Image2D = display.BufferToBitmap(Vector, _colorSeries, _hb, _vb, Zoom2D);
             }
@@ -1297,7 +1297,7 @@ namespace OblaTo.Cognisight
             {
                 Image2D = display.BufferToBitmap(Vector, _colorSeries, _hb, _vb, Zoom2D);
             }
-            if (_rfeat == FET.SubSampleMono)
+            if (_rfeat == FET.SubSampleBW)
             {
                 Image2D = display.BufferToBitmap(Vector, _colorSeries, _hb, _vb, Zoom2D);
             }
@@ -2348,7 +2348,7 @@ namespace OblaTo.Cognisight
             int rem;
             // q_nbr is the number of 256-pixel tiles across the bitmap, rounded up. For example, a
             // width of 752 gives 3.
-            q_nbr = int.DivRem(Bitmap.Width, 256, out rem);
+            q_nbr = Math.DivRem(Bitmap.Width, 256, out rem);
             if (rem != 0)
             {
                 q_nbr++;
@@ -2417,7 +2417,7 @@ namespace OblaTo.Cognisight
             CMcl = new SeldaTec.CMNK(VObjects.Count);
             _radius = Radius;
             int rem;
-            q_nbr = int.DivRem(Bitmap.Width, 256, out rem);
+            q_nbr = Math.DivRem(Bitmap.Width, 256, out rem);
             if (rem != 0)
             {
                 q_nbr++;
@@ -2645,7 +2645,7 @@ namespace OblaTo.Cognisight
             }
             SeldaTec.CMNK cm = new SeldaTec.CMNK(VObjects.Count + 1);
             int rem;
-            q_nbr = int.DivRem(Bitmap.Width, 256, out rem);
+            q_nbr = Math.DivRem(Bitmap.Width, 256, out rem);
             if (rem != 0)
             {
                 q_nbr++;

@@ -55,6 +55,24 @@ namespace OblaTo.Dalnezo
         private int MAXCOMP;
         #endregion
 
+        #region Register Values
+        // Commands of the CogniSight command register (CSR): 2 recognises the region, 8 searches
+        // the region of search.
+        public const int REG_CSR_RECOGNIZE = 0x02;
+        public const int REG_CSR_ROS = 0x08;
+        // The SearchFor values that SearchROS writes into RSR.
+        public const int REG_RSR_USEREC0 = 0;
+        public const int REG_RSR_USEREC1 = 1;
+        public const int REG_RSR_RECOGNIZE = 2;
+        public const int REG_RSR_ADDINTEREST = 4;
+        // NSR status after a recognition, and its mode bits.
+        public const int NSR_UNKNOWN = 0;
+        public const int NSR_UNCERTAIN = 4;
+        public const int NSR_IDENTIFIED = 8;
+        public const int NSR_RST_INF_CNT = 0x10;
+        public const int NSR_KNN = 0x20;
+        #endregion
+
         #region Constructor 
         /// <summary>
         /// Build the Cognitive Engine if the platform is neither Simulation or Other

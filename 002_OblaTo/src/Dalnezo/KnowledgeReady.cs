@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using CMNK;
 using FTD2XX_NET;
 namespace OblaTo.Dalnezo
 {

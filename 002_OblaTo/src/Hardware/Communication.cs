@@ -38,11 +38,11 @@ namespace OblaTo.Hardware
             bool returnValue = true;
             switch (Platform)
             {
-                case Platforms.V1KU:
+                case Platforms.V1KU_board:
                     returnValue = v1kuusb.Connect(deviceNumber);
                     break;
 
-                case Platforms.CBX:
+                case Platforms.CBX_board:
                     returnValue = cbxusb.Connect(deviceNumber);
                     break;
             }
@@ -75,11 +75,11 @@ namespace OblaTo.Hardware
             // platform set after disconnecting.
             switch (_platform)
             {
-                case Platforms.V1KU:
+                case Platforms.V1KU_board:
                     returnValue = v1kuusb.Disconnect(deviceNumber);
                     break;
 
-                case Platforms.CBX:
+                case Platforms.CBX_board:
                     returnValue = cbxusb.Disconnect(deviceNumber);
                     break;
             }
@@ -95,11 +95,11 @@ namespace OblaTo.Hardware
         {
             switch (_platform)
             {
-                case Platforms.V1KU:
+                case Platforms.V1KU_board:
                     v1kuusb.Write(Module, Register, Data);
                     break;
 
-                case Platforms.CBX:
+                case Platforms.CBX_board:
                     cbxusb.Write(Module, Register, Data);
                     break;
             }
@@ -111,42 +111,42 @@ namespace OblaTo.Hardware
 
             switch (_platform)
             {
-                case Platforms.V1KU:
+                case Platforms.V1KU_board:
                     returnValue = v1kuusb.Read(Module, Register);
                     break;
 
-                case Platforms.CBX:
+                case Platforms.CBX_board:
                     returnValue = cbxusb.Read(Module, Register);
                     break;
             }
             return returnValue;
         }
 
-        public void Write_Memory(Int64 Address, Int32 Length_inBytes, byte[] Data)
+        public void Write_Memory(Int64 Address, Int64 Length_inBytes, byte[] Data)
         {
             switch (_platform)
             {
-                case Platforms.V1KU:
-                    v1kuusb.Write_Memory(Address, Length_inBytes, Data);
+                case Platforms.V1KU_board:
+                    v1kuusb.Write_Memory(Address, (Int32)Length_inBytes, Data);
                     break;
 
-                case Platforms.CBX:
+                case Platforms.CBX_board:
                     cbxusb.Write_Memory(Address, Length_inBytes, Data);
                     break;
             }
         }
 
-        public void Read_Memory(Int64 Address, Int32 Length_inBytes, out byte[] Data)
+        public void Read_Memory(Int64 Address, Int64 Length_inBytes, out byte[] Data)
         {
             // Only Simulation and unlisted platforms keep this zero-filled buffer, because the
             // board calls replace Data through their own out parameter.
             Data = new byte[Length_inBytes];
             switch (_platform)
             {
-                case Platforms.V1KU:
-                    v1kuusb.Read_Memory(Address, Length_inBytes, out Data);
+                case Platforms.V1KU_board:
+                    v1kuusb.Read_Memory(Address, (Int32)Length_inBytes, out Data);
                     break;
-                case Platforms.CBX:
+                case Platforms.CBX_board:
                     cbxusb.Read_Memory(Address, Length_inBytes, out Data);
                     break;
             }

@@ -23,7 +23,7 @@ namespace OblaTo.Hardware
         }
         private void Initialize(int deviceID)
         {
-            Comm.Connect(Hardware.Platforms.V1KU_board, deviceID);
+            Comm.Connect(Platforms.V1KU_board, deviceID);
         }
 
         // Properties

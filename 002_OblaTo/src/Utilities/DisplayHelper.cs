@@ -265,7 +265,7 @@ namespace OblaTo.Utilities
                 int loc = 0;
 
                 byte* pPixel;
-                if (ColorSeries == ColorSeries.GrayScaleFloat)
+                if (ColorSeries == ColorSeries.Monochrome)
                 {
                     for (int i = 0; i < Height; i++)
                     {

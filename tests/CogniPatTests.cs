@@ -1,0 +1,95 @@
+using OblaTo;
+using OblaTo.Cognipat;
+using Xunit;
+
+namespace Tests
+{
+    public class CogniPatTests
+    {
+        static CogniPat.PATTERN Pattern(int category, params byte[] vector)
+        {
+            CogniPat.PATTERN p = new CogniPat.PATTERN();
+            p.Vector = vector;
+            p.VecLength = vector.Length;
+            p.CatLearn = category;
+            return p;
+        }
+
+        static CogniPat Taught()
+        {
+            CogniPat cp = new CogniPat(Platforms.Simulation);
+            cp.Items.Add(Pattern(1, 10, 10));
+            cp.Items.Add(Pattern(2, 100, 100));
+            cp.Items.Add(Pattern(3, 200, 200));
+            cp.Learn(true, true, true);
+            return cp;
+        }
+
+        [Fact]
+        public void LearnsRecognisesAndSurveys()
+        {
+            CogniPat cp = Taught();
+            Assert.Equal(3, cp.DalneZo.NCOUNT);
+            Assert.Equal(3, cp.LearningCurve.Count);
+            Assert.Equal(6, cp.LearningDetails.Count);   // a second pass commits nothing and ends
+            Assert.Equal(2, cp.LearningDetails[1].newNeuronID);
+            Assert.Equal(180, cp.LearningDetails[1].newAIF);
+
+            cp.Items.Add(Pattern(1, 5, 5));
+            cp.Recognize(1, false);
+            CogniPat.PATTERN test = cp.Items[3];
+            Assert.Equal((int)CogniPat.STATUS.ID, test.RecoStatus);
+            Assert.Equal(new[] { 1 }, test.Category.ToArray());
+            Assert.Equal(new[] { 10 }, test.Distance.ToArray());
+            Assert.Equal((int)CogniPat.ACCURACY.Correct, test.Accuracy);
+
+            int[] histogram; int total;
+            cp.SurveyCatToLearn(0, out histogram, out total);
+            Assert.Equal(new[] { 0, 2, 1, 1 }, histogram);
+            Assert.Equal(4, total);
+
+            int recognized, idCorrect, idIncorrect, uncCorrect, uncIncorrect, unknown;
+            cp.SurveyCatBestMatch(0, out histogram, out recognized, out idCorrect, out idIncorrect, out uncCorrect, out uncIncorrect, out unknown);
+            Assert.Equal(new[] { 0, 2, 1, 1 }, histogram);
+            Assert.Equal(4, idCorrect);
+            Assert.Equal(4, recognized);
+        }
+
+        [Fact]
+        public void KnnRecognitionReadsEveryNeuronInDistanceOrder()
+        {
+            CogniPat cp = Taught();
+            cp.Items.Clear();
+            cp.Items.Add(Pattern(1, 110, 110));
+            cp.Recognize(0, true);
+            Assert.Equal(new[] { 2, 3, 1 }, cp.Items[0].Category.ToArray());
+            Assert.Equal(new[] { 20, 180, 200 }, cp.Items[0].Distance.ToArray());
+            Assert.Equal((int)CogniPat.ACCURACY.Incorrect, cp.Items[0].Accuracy);
+        }
+
+        [Fact]
+        public void LoadToNeuronsCommitsTheLabelledItemsOnly()
+        {
+            CogniPat cp = new CogniPat(Platforms.Simulation);
+            cp.Items.Add(Pattern(4, 1, 2, 3));
+            cp.Items.Add(Pattern(65535, 9, 9, 9));
+            cp.LoadToNeurons();
+            Assert.Equal(1, cp.DalneZo.NCOUNT);
+            byte[] vector;
+            cp.DalneZo.ReadNeuron(0, 3, out vector);
+            Assert.Equal(new byte[] { 1, 2, 3 }, vector);
+        }
+
+        [Fact]
+        public void ClusterizeGivesNewCategoriesToWhatIsNotRecognised()
+        {
+            CogniPat cp = new CogniPat(Platforms.Simulation);
+            cp.Items.Add(Pattern(65535, 10));
+            cp.Items.Add(Pattern(65535, 12));
+            cp.Clusterize(5);
+            Assert.Equal(1, cp.Items[0].Category[0]);
+            Assert.Equal(1, cp.Items[1].Category[0]);
+            Assert.Equal(1, cp.DalneZo.NCOUNT);
+        }
+    }
+}
