@@ -1,0 +1,200 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using OblaTo;
+using OblaTo.Cognisight;
+using OblaTo.Dalnezo;
+using Xunit;
+
+namespace Tests
+{
+    public class CogniSightTests
+    {
+        // 40 x 20: grey 50 on the left half, grey 200 on the right.
+        internal static Bitmap Halves()
+        {
+            Bitmap bmp = new Bitmap(40, 20);
+            using (Graphics g = Graphics.FromImage(bmp))
+            {
+                g.FillRectangle(new SolidBrush(Color.FromArgb(50, 50, 50)), 0, 0, 20, 20);
+                g.FillRectangle(new SolidBrush(Color.FromArgb(200, 200, 200)), 20, 0, 20, 20);
+            }
+            return bmp;
+        }
+
+        // A 4 x 4 region of 2 x 2 blocks, searched in steps of 4; the left half learned as 1.
+        internal static CogniSight Sight(bool learnRight)
+        {
+            CogniSight cs = new CogniSight(Platforms.Simulation);
+            cs.Bitmap = Halves();
+            cs.SizeROI_and_Blocks(4, 4, 2, 2);
+            cs.DalneZo.MAXIF = 50;
+            cs.MoveROI(2, 2);
+            cs.LearnROI(1);
+            if (learnRight)
+            {
+                cs.MoveROI(30, 2);
+                cs.LearnROI(2);
+            }
+            cs.SetROS(0, 0, 40, 20);
+            cs.ROSSTEPX = 4;
+            cs.ROSSTEPY = 4;
+            return cs;
+        }
+
+        [Fact]
+        public void LearnsAndRecognisesRegionsOfAnImage()
+        {
+            CogniSight cs = Sight(true);
+            Assert.Equal(new[] { 4, 4, 2, 2 }, new[] { cs.ROIWIDTH, cs.ROIHEIGHT, cs.BWIDTH, cs.BHEIGHT });
+            Assert.Equal(2, cs.DalneZo.NCOUNT);
+
+            byte[] pixels;
+            cs.ReadPixels(18, 0, 4, 1, out pixels);
+            Assert.Equal(new byte[] { 50, 50, 200, 200 }, pixels);
+
+            cs.MoveROI(24, 12);
+            int distance, category;
+            cs.RecognizeROI(out distance, out category);
+            Assert.Equal(0, distance);
+            Assert.Equal(2, category);
+            byte[] vector;
+            cs.ReadFeatVector(out vector);
+            Assert.Equal(new byte[] { 200, 200, 200, 200 }, vector);
+            cs.ReadModel(0, out vector);
+            Assert.Equal(50, vector[3]);
+
+            List<int> distances = new List<int>(), categories = new List<int>(), ids = new List<int>();
+            cs.DalneZo.NSR = DalneZo.NSR_KNN;
+            cs.RecognizeROI(ref distances, ref categories, ref ids);
+            Assert.Equal(new[] { 2, 1 }, categories.ToArray());
+            Assert.Equal(new[] { 0, 600 }, distances.ToArray());
+        }
+
+        [Fact]
+        public void RegionSizingKeepsTheGridOnceNeuronsExist()
+        {
+            CogniSight cs = new CogniSight(Platforms.Simulation);
+            cs.Bitmap = Halves();
+            int w, h;
+            cs.SizeROI(340, 220, out w, out h);
+            Assert.Equal(new[] { 340, 204, 17, 17 }, new[] { w, h, cs.BWIDTH, cs.BHEIGHT });
+
+            cs.SizeROI_and_Blocks(4, 4, 2, 2);
+            cs.MoveROI(0, 0);
+            cs.LearnROI(1);
+            cs.SizeROI(9, 9, out w, out h);
+            Assert.Equal(new[] { 8, 8, 4, 4 }, new[] { w, h, cs.BWIDTH, cs.BHEIGHT });
+            Assert.Throws<System.Exception>(() => cs.MoveROI(35, 0));
+        }
+
+        [Fact]
+        public void SearchModesPickTheHits()
+        {
+            CogniSight cs = Sight(false);
+            cs.SearchROS(SearchFor.Known);
+            Assert.Equal(20, cs.VObjects.Count);
+            Assert.All(cs.VObjects, o => Assert.True(o.X < 20 && o.Category == 1 && o.Distance == 0));
+
+            cs.SearchROS(SearchFor.Unknown);
+            Assert.Equal(16, cs.VObjects.Count);
+            Assert.All(cs.VObjects, o => Assert.True(o.X > 20 && o.Category == 0 && o.Distance == 65535));
+
+            cs.SearchROS(SearchFor.Kown_Identified);
+            Assert.Equal(20, cs.VObjects.Count);
+            cs.SearchROS(SearchFor.Kown_Undertain);
+            Assert.Empty(cs.VObjects);
+
+            cs.RSR = (int)SearchFor.Known;
+            cs.SearchROS(true);
+            Assert.Equal(36, cs.VObjects.Count);
+        }
+
+        [Fact]
+        public void SearchClustersHitsIntoSpotsAndMapsThem()
+        {
+            CogniSight cs = Sight(true);
+            cs.SearchROS(SearchFor.Known, true, 100);
+            Assert.Equal(2, cs.VObjects.Count);
+            Assert.Equal(new[] { 1, 2 }, new[] { cs.VObjects[0].Category, cs.VObjects[1].Category });
+
+            int index;
+            cs.GetClosestVObject(30, 10, out index);
+            Assert.Equal(2, cs.VObjects[index].Category);
+
+            cs.SearchROS(SearchFor.Known);
+            Bitmap map = cs.ReadObjectMap(Transforms.CategoryMap);
+            Assert.Equal(new Size(11, 6), map.Size);
+            Assert.Equal(map.Palette.Entries[1].ToArgb(), map.GetPixel(0, 0).ToArgb());
+            Assert.Equal(map.Palette.Entries[2].ToArgb(), map.GetPixel(8, 0).ToArgb());
+
+            cs.ClusterizeVObjects(5, 100, ClusteringMethod.using_RBF);
+            Assert.Equal(2, cs.VObjects.Count);
+        }
+
+        [Fact]
+        public void ProjectAndObjectFilesRoundTrip()
+        {
+            CogniSight cs = Sight(true);
+            cs.SearchROS(SearchFor.Known);
+            string dir = Path.Combine(Path.GetTempPath(), "cognisight-test");
+            cs.SaveProject(Path.Combine(dir + ".csp"));
+            cs.SaveVObjects(Path.Combine(dir, "objects.xml"));
+
+            CogniSight other = new CogniSight(Platforms.Simulation);
+            other.Bitmap = Halves();
+            other.LoadProject(dir + ".csp");
+            Assert.Equal(new[] { 4, 4, 2, 2, 4 }, new[] { other.ROIWIDTH, other.ROIHEIGHT, other.BWIDTH, other.BHEIGHT, other.ROSSTEPX });
+            Assert.Equal(2, other.DalneZo.NCOUNT);
+            other.MoveROI(8, 8);
+            int category;
+            other.RecognizeROI(out category);
+            Assert.Equal(1, category);
+
+            other.LoadVObjects(Path.Combine(dir, "objects.xml"));
+            Assert.Equal(36, other.VObjects.Count);
+            Assert.Equal(cs.VObjects[35].X, other.VObjects[35].X);
+            Assert.Equal(cs.VObjects[35].Category, other.VObjects[35].Category);
+        }
+
+        [Fact]
+        public void CodeBookLearnsEachNewPatchAndCodeImageRebuildsIt()
+        {
+            CogniSight cs = new CogniSight(Platforms.Simulation);
+            cs.Bitmap = Halves();
+            cs.SizeROI_and_Blocks(4, 4, 2, 2);
+            cs.SetROS(0, 0, 40, 20);
+            cs.ROSSTEPX = 4;
+            cs.ROSSTEPY = 4;
+            cs.DalneZo.MAXIF = 10;
+            cs.BuildCodeBook(CatAllocationMode.Average, false);
+            Assert.Equal(2, cs.DalneZo.NCOUNT);
+            cs.MoveROI(24, 0);
+            int category;
+            cs.RecognizeROI(out category);
+            Assert.Equal(200, category);   // the patch's mean brightness
+
+            long error;
+            Bitmap code = cs.BuildCodeImage(false, out error);
+            Assert.Equal(0, error);
+            Assert.Equal(new Size(40, 20), code.Size);
+            Assert.Equal(50, code.GetPixel(0, 0).R);
+            Assert.Equal(200, code.GetPixel(20, 0).R);
+        }
+
+        [Fact]
+        public void BayerBufferKeepsOneColourPerPixel()
+        {
+            CogniSight cs = new CogniSight(Platforms.Simulation);
+            cs.ROIFEAT = (int)FET.SubSampleBayer;
+            Bitmap bmp = new Bitmap(4, 4);
+            for (int y = 0; y < 4; y++)
+                for (int x = 0; x < 4; x++)
+                    bmp.SetPixel(x, y, Color.FromArgb(10, 20, 30));
+            cs.Bitmap = bmp;
+            byte[] pixels;
+            cs.ReadPixels(0, 0, 2, 2, out pixels);
+            Assert.Equal(new byte[] { 30, 20, 20, 10 }, pixels);
+        }
+    }
+}
