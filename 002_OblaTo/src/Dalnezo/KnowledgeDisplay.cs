@@ -284,7 +284,7 @@ namespace OblaTo.Dalnezo {
 			// next row overwrites it. Vec must have at least 256 columns per neuron.
 			byte[] vec = new byte[256];
 			// Read neurons
-			CM.ReadNeurons(out Cat, out InfField, out Status, out MINIF, out Vec);
+			CM.ReadNeurons(out Cat, out InfField, out MINIF, out Status, out Vec);
 			// Fill the table
 			KnView.Rows.Clear();
 			// The row count comes from Cat alone, so the other arrays must hold at least as many

@@ -254,9 +254,9 @@ namespace OblaTo.Utilities
             //This variable is to accelerate the conversion of bytes in the buffer to a bitmap
             Bitmap ImageBmp = new Bitmap(Width * Zoom, Height * Zoom, PixelFormat.Format24bppRgb);
 
-            // Pixels are written through the pointer even though the lock is ReadOnly. GDI+ may
-            // not copy the data back in that mode.
-            BitmapData iLabData = ImageBmp.LockBits(new Rectangle(0, 0, ImageBmp.Width, ImageBmp.Height), ImageLockMode.ReadOnly, PixelFormat.Format24bppRgb);
+            // Locked for reading and writing: pixels are written through the pointer, and what is
+            // not written (the Bayer border) keeps the new bitmap's black.
+            BitmapData iLabData = ImageBmp.LockBits(new Rectangle(0, 0, ImageBmp.Width, ImageBmp.Height), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
             unsafe
             {
                 byte* lpBase;
@@ -381,17 +381,16 @@ namespace OblaTo.Utilities
                     #endregion
                 }
 
-                // Reads three consecutive bytes starting at i*Width+j, so neighbouring pixels
-                // overlap and the last one reads 2 bytes beyond Width*Height. The buffer must be
-                // at least that long. The first byte goes to blue, because 24-bit GDI+ pixels are
-                // stored as BGR.
+                // Reads three bytes per pixel starting at (i*Width+j)*3, so the buffer holds
+                // Width*Height*3 bytes. The first byte goes to blue, because 24-bit GDI+ pixels
+                // are stored as BGR.
                 if (ColorSeries == ColorSeries.ColorRGB)
                 {
                     for (int i = 0; i < Height; i++)
                     {
                         for (int j = 0; j < Width; j++)
                         {
-                            loc = i * Width + j;
+                            loc = (i * Width + j) * 3;
 
                             for (int k = 0; k < Zoom; k++)
                             {
