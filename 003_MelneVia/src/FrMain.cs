@@ -62,7 +62,7 @@ namespace MelneVia
         {
             InitializeComponent();
 
-            CS = new CogniSight(OblaTo.Platforms.SHELL);
+            CS = new CogniSight(OblaTo.Platforms.Simulation);
             myColors = new OblaTo.Utilities.DisplayHelper();
         }
 
@@ -90,23 +90,18 @@ namespace MelneVia
             // Initialize projects
             ROSltd = new Rectangle(0, 0, 128, 128);
             string str = Application.UserAppDataPath;
-            string[] strArr = str.Split(new char[] { '\\' });
+            string[] strArr = str.Split(new char[] { '\\', '/' });
             int len = Application.UserAppDataPath.Length;
             // Strips the last two directories from UserAppDataPath. Example:
             // ...\Company\Product\1.0 becomes ...\Company.
-            int lastSubdir = strArr[strArr.Length - 2].Length + 1; // 1 from the \
-            int appSubdir = strArr[strArr.Length - 1].Length + 1;  // 1 from the \
+            int lastSubdir = strArr[strArr.Length - 2].Length + 1; // 1 from the separator
+            int appSubdir = strArr[strArr.Length - 1].Length + 1;  // 1 from the separator
             _directory = Application.UserAppDataPath.Remove(len - lastSubdir - appSubdir);
             if (!Directory.Exists(_directory + @"\Projects"))
             {
                 Directory.CreateDirectory(_directory + @"\Projects");
             }
-            else
-            {
-                // The project list is filled only if the directory already existed; a new one is
-                // empty.
-                UpdateComboPrjList();
-            }
+            UpdateComboPrjList();
             openFD.InitialDirectory = _directory + @"\Projects";
             saveFD.InitialDirectory = _directory + @"\Projects";
 
@@ -268,7 +263,10 @@ namespace MelneVia
         {            
             if (!File.Exists(ImageFullName))
             {
-                _image.Save(ImageFullName, ImageFormat.Png);            
+                using (FileStream file = File.Create(ImageFullName))
+                {
+                    _image.Save(file, ImageFormat.Png);
+                }
             }
 
             if (CS.VObjects.Count != 0)
@@ -345,7 +343,7 @@ namespace MelneVia
             _imageFileName = vals[0];
             if (File.Exists(_directory + @"\Temp_" + _imageFileName))
             {
-                _image = Image.FromFile(_directory + @"\Temp_" + _imageFileName);
+                _image = Image.FromStream(new MemoryStream(File.ReadAllBytes(_directory + @"\Temp_" + _imageFileName)));
                 LoadImage();
                 // Load VOs if exists
                 string filename = Path.ChangeExtension(_directory + @"\Temp_" + _imageFileName, "xml");
@@ -426,7 +424,10 @@ namespace MelneVia
 
         private void tbUndo_Click(object sender, EventArgs e)
         {
-            CS.DalneZo.SaveNeurons(_directory + @"\Projects\LastNeurons.knf");
+            // An empty file (no neurons before the last learn) loads nothing, so the neurons are
+            // erased first.
+            CS.DalneZo.FORGET = 0;
+            CS.DalneZo.LoadNeurons(_directory + @"\Projects\LastNeurons.knf");
             CS.DalneZo.MAXIF = Expert.FeatureParameters[2];
             txNcount.Text = Convert.ToString(CS.DalneZo.NCOUNT);
             RecoROS();
@@ -1229,6 +1230,37 @@ namespace MelneVia
                     
                 }                    
 
+            }
+        }
+
+        /// <summary>
+        /// The mirror of GetScannerProperties: sets the resolution on the scanner's items, and the
+        /// extents from the scan area in inches.
+        /// </summary>
+        private void SetScannerProperties(int DPI, decimal Width, decimal Height)
+        {
+            foreach (WIA.Item item in scanner.Items)
+            {
+                foreach (WIA.Property prop in item.Properties)
+                {
+                    object value = null;
+                    if (prop.Name.Equals("Horizontal Resolution") || prop.Name.Equals("Vertical Resolution"))
+                    {
+                        value = DPI;
+                    }
+                    if (prop.Name.Equals("Horizontal Extent"))
+                    {
+                        value = (int)(Width * DPI);
+                    }
+                    if (prop.Name.Equals("Vertical Extent"))
+                    {
+                        value = (int)(Height * DPI);
+                    }
+                    if (value != null)
+                    {
+                        prop.set_Value(ref value);
+                    }
+                }
             }
         }
 
