@@ -20,7 +20,7 @@ namespace Tests
 
         public static void Click(object owner, string name)
         {
-            object control = Field(owner, name);
+            object control = owner is Control && ((Control)owner).Controls.ContainsKey(name) ? ((Control)owner).Controls[name] : Field(owner, name);
             if (control is ToolStripItem) ((ToolStripItem)control).PerformClick();
             else ((Button)control).PerformClick();
         }
