@@ -34,6 +34,9 @@ namespace Tests
             Assert.Equal(6, cp.LearningDetails.Count);   // a second pass commits nothing and ends
             Assert.Equal(2, cp.LearningDetails[1].newNeuronID);
             Assert.Equal(180, cp.LearningDetails[1].newAIF);
+            System.Windows.Forms.PictureBox box = new System.Windows.Forms.PictureBox { Width = 30, Height = 32 };
+            cp.PlotLearningCurve(box, System.Drawing.Color.Red);
+            Assert.Equal(System.Drawing.Color.Red.ToArgb(), ((System.Drawing.Bitmap)box.Image).GetPixel(10, 21).ToArgb());
 
             cp.Items.Add(Pattern(1, 5, 5));
             cp.Recognize(1, false);

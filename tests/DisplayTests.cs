@@ -52,6 +52,16 @@ namespace Tests
             Assert.Equal(Color.FromArgb(10, 128, 255).ToArgb(), DisplayHelper.HexToColor("#FF0A80FF").ToArgb());
             Assert.Equal(Color.Black, DisplayHelper.HexToColor("0A80FF"));
 
+            string lut = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "palette-test.txt");
+            System.IO.File.WriteAllText(lut, string.Concat(System.Linq.Enumerable.Repeat("1,2,3\n", 256)));
+            display.LoadPaletteFromFile(lut);
+            Assert.Equal(Color.FromArgb(1, 2, 3).ToArgb(), display.Palette.Entries[200].ToArgb());
+
+            PictureBox box = new PictureBox { Width = 40, Height = 20 };
+            display.Plot(new[] { 1, 2 }, box, Color.Red, PlotStyle.Histogram);
+            Color bar = ((Bitmap)box.Image).GetPixel(25, 5);
+            Assert.True(bar.R > 200 && bar.G == 0 && bar.B == 0);
+
             Bitmap plot = display.VectorToBitmap(new byte[] { 90, 0 }, PlotStyle.Histogram);
             Assert.Equal(Color.Yellow.ToArgb(), plot.GetPixel(0, 91).ToArgb());
             Assert.Equal(Color.Yellow.ToArgb(), plot.GetPixel(0, 62).ToArgb());
@@ -94,6 +104,24 @@ namespace Tests
                 new[] { first.Cells[0].Value, first.Cells[2].Value, first.Cells[3].Value, first.Cells[4].Value, first.Cells[5].Value, first.Cells[6].Value });
             Assert.Equal(new object[] { "3", "150", CheckState.Checked }, new[] { last.Cells[2].Value, last.Cells[3].Value, last.Cells[4].Value });
             Assert.Null(view.Rows[1].Cells[4].Value);
+
+            int reported = -1;
+            panel.NewKnowledge += (s, e) => reported = e.neurons;
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "panel-test.knf");
+            System.IO.File.Delete(file);
+            Ui.Answer(panel, "saveFD", file);
+            Ui.Click(panel, "tsSave");
+            Ui.Click(panel, "tsNew");
+            Assert.Equal(0, reported);
+            Assert.Equal(0, dz.NCOUNT);
+            Ui.Answer(panel, "openFD", file);
+            Ui.Click(panel, "tsLoad");
+            Assert.Equal(3, reported);
+            Assert.Equal(3, view.Rows.Count - 1);
+
+            ((ToolStripTextBox)Ui.Field(panel, "txMaxif")).Text = "300";
+            Ui.Call(panel, "btSet_Click", null, null);
+            Assert.Equal(300, dz.MAXIF);
         }
     }
 }
