@@ -5,7 +5,7 @@ namespace OblaTo.Registers
     /// </summary>
     public static class ControlRegisters
     {
-        public const int RECO = 0x02;
+        public const int RECO = Dalnezo.DalneZo.REG_CSR_RECOGNIZE;
         public const int LEARN = 0x04;
     }
 }

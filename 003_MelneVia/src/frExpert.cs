@@ -111,10 +111,6 @@ namespace MelneVia
         private void btColor_Click(object sender, EventArgs e)
         {
             int index = lbCategories.SelectedIndex;
-            while (_expert.CategoryColors.Count <= index)
-            {
-                _expert.CategoryColors.Add(Color.White);
-            }
             colorDialog.Color = _expert.CategoryColors[index];
             if (colorDialog.ShowDialog() == DialogResult.OK)
             {
