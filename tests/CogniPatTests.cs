@@ -37,6 +37,9 @@ namespace Tests
             System.Windows.Forms.PictureBox box = new System.Windows.Forms.PictureBox { Width = 30, Height = 32 };
             cp.PlotLearningCurve(box, System.Drawing.Color.Red);
             Assert.Equal(System.Drawing.Color.Red.ToArgb(), ((System.Drawing.Bitmap)box.Image).GetPixel(10, 21).ToArgb());
+            cp.Learn(false, false, true);                // the knowledge is there: nothing new to log
+            Assert.Empty(cp.LearningCurve);
+            Assert.Equal(9, cp.LearningDetails.Count);
 
             cp.Items.Add(Pattern(1, 5, 5));
             cp.Recognize(1, false);
@@ -76,11 +79,14 @@ namespace Tests
             CogniPat cp = new CogniPat(Platforms.Simulation);
             cp.Items.Add(Pattern(4, 1, 2, 3));
             cp.Items.Add(Pattern(65535, 9, 9, 9));
+            cp.Items[0].Context = 2;
             cp.LoadToNeurons();
             Assert.Equal(1, cp.DalneZo.NCOUNT);
             byte[] vector;
             cp.DalneZo.ReadNeuron(0, 3, out vector);
             Assert.Equal(new byte[] { 1, 2, 3 }, vector);
+            cp.Recognize(1, false);
+            Assert.Equal(new[] { 4 }, cp.Items[0].Category.ToArray());
         }
 
         [Fact]
@@ -93,6 +99,38 @@ namespace Tests
             Assert.Equal(1, cp.Items[0].Category[0]);
             Assert.Equal(1, cp.Items[1].Category[0]);
             Assert.Equal(1, cp.DalneZo.NCOUNT);
+        }
+
+        [Fact]
+        public void DegeneratedNeuronsCountForTheirCategory()
+        {
+            CogniPat cp = new CogniPat(Platforms.Simulation);
+            cp.Items.Add(Pattern(1, 10, 10));
+            cp.Items.Add(Pattern(2, 11, 10));
+            cp.Learn(true, false);                       // both neurons degenerate: 0x8001, 0x8002
+            cp.Items.Clear();
+            cp.Items.Add(Pattern(1, 9, 10));
+            cp.Recognize(1, false);
+            Assert.Equal(new[] { 1 }, cp.Items[0].Category.ToArray());
+            Assert.Equal((int)CogniPat.ACCURACY.Correct, cp.Items[0].Accuracy);
+
+            int[] histogram; int[,] table;
+            cp.SurveyCatBestMatch(0, out histogram, out table);
+            Assert.Equal(new[] { 0, 1, 0 }, histogram);
+        }
+
+        [Fact]
+        public void QuantizeSpreadsTheItemsOverTheQuanta()
+        {
+            CogniPat cp = new CogniPat(Platforms.Simulation);
+            foreach (byte value in new byte[] { 10, 12, 50, 53, 100, 104 })
+            {
+                cp.Items.Add(Pattern(65535, value));
+                cp.Items[cp.Items.Count - 1].Context = 2;
+            }
+            cp.Quantize(3);
+            Assert.All(cp.Items, item => Assert.Single(item.Category));
+            Assert.Equal(new[] { 1, 1, 2, 2, 3, 3 }, cp.Items.ConvertAll(item => item.Category[0]).ToArray());
         }
     }
 }

@@ -79,6 +79,10 @@ namespace Tests
             int w, h;
             cs.SizeROI(340, 220, out w, out h);
             Assert.Equal(new[] { 340, 204, 17, 17 }, new[] { w, h, cs.BWIDTH, cs.BHEIGHT });
+            cs.ROIFEAT = (int)FET.SubSampleBayer;   // even blocks, still at most 256 of them
+            cs.SizeROI(340, 220, out w, out h);
+            Assert.Equal(new[] { 324, 216, 18, 18 }, new[] { w, h, cs.BWIDTH, cs.BHEIGHT });
+            cs.ROIFEAT = (int)FET.SubSampleBW;
 
             cs.SizeROI_and_Blocks(4, 4, 2, 2);
             cs.MoveROI(0, 0);
@@ -86,6 +90,54 @@ namespace Tests
             cs.SizeROI(9, 9, out w, out h);
             Assert.Equal(new[] { 8, 8, 4, 4 }, new[] { w, h, cs.BWIDTH, cs.BHEIGHT });
             Assert.Throws<System.Exception>(() => cs.MoveROI(35, 0));
+            Assert.Throws<System.Exception>(() => cs.MoveROI(10, 18));
+            Assert.Equal(0, cs.ROILEFT);
+        }
+
+        [Fact]
+        public void RegionRegistersKeepTheirRules()
+        {
+            CogniSight cs = new CogniSight(Platforms.Simulation);
+            cs.Bitmap = new Bitmap(340, 220);
+            cs.SizeROI_and_Blocks(40, 40, 4, 4);
+            cs.ROIINIT = 0;
+            cs.MoveROI(0, 0);
+            byte[] vector;
+            cs.ReadFeatVector(out vector);
+            Assert.Equal(17 * 11, vector.Length);
+            cs.ROIWIDTH = 20;                        // as wide and high as a block: one component
+            cs.ROIHEIGHT = 20;
+            cs.ReadFeatVector(out vector);
+            Assert.Single(vector);
+
+            cs.SizeROI_and_Blocks(340, 220, 17, 11);
+            cs.ROIFEAT = (int)FET.SpiralBW;           // a spiral needs a centre pixel
+            Assert.Equal(new[] { 339, 219 }, new[] { cs.ROIWIDTH, cs.ROIHEIGHT });
+            cs.ROIFEAT = (int)FET.SubSampleBW;
+            Assert.Equal(new[] { 339, 219 }, new[] { cs.ROIWIDTH, cs.ROIHEIGHT });
+
+            cs.Bitmap = Halves();
+            cs.SizeROI_and_Blocks(4, 4, 2, 2);
+            cs.ROIFEAT = (int)FET.SpiralBW;
+            cs.MoveROI(37, 17);
+            cs.ReadFeatVector(out vector);
+            cs.ROIFEAT = (int)FET.SubSampleBW;
+            cs.SizeROI_and_Blocks(4, 4, 2, 2);
+
+            cs.SetROS(36, 16, 4, 4);                 // room for the region at one position
+            cs.LearnROS(1);
+            Assert.Equal(1, cs.DalneZo.NCOUNT);
+
+            cs.MoveROI(26, 8);
+            cs.LearnROI(2, 4, false);
+            Assert.Equal(new[] { 26, 8 }, new[] { cs.ROILEFT, cs.ROITOP });
+
+            cs.MoveROI(2, 2);
+            cs.LearnROI(1);
+            cs.LearnROI(0);                          // the eraser degenerates the neuron of 1
+            int category;
+            cs.RecognizeROI(out category);
+            Assert.Equal(1, category);
         }
 
         [Fact]
@@ -93,21 +145,23 @@ namespace Tests
         {
             CogniSight cs = Sight(false);
             cs.SearchROS(SearchFor.Known);
-            Assert.Equal(20, cs.VObjects.Count);
+            Assert.Equal(25, cs.VObjects.Count);   // up to x 16 and y 16, where the region still fits
             Assert.All(cs.VObjects, o => Assert.True(o.X < 20 && o.Category == 1 && o.Distance == 0));
 
             cs.SearchROS(SearchFor.Unknown);
-            Assert.Equal(16, cs.VObjects.Count);
+            Assert.Equal(25, cs.VObjects.Count);
             Assert.All(cs.VObjects, o => Assert.True(o.X > 20 && o.Category == 0 && o.Distance == 65535));
+            cs.SearchROS(SearchFor.Unknown, true, 100);
+            Assert.Single(cs.VObjects);            // category 0 hits make a spot too
 
             cs.SearchROS(SearchFor.Kown_Identified);
-            Assert.Equal(20, cs.VObjects.Count);
+            Assert.Equal(25, cs.VObjects.Count);
             cs.SearchROS(SearchFor.Kown_Undertain);
             Assert.Empty(cs.VObjects);
 
             cs.RSR = (int)SearchFor.Known;
             cs.SearchROS(true);
-            Assert.Equal(36, cs.VObjects.Count);
+            Assert.Equal(50, cs.VObjects.Count);
         }
 
         [Fact]
@@ -121,6 +175,10 @@ namespace Tests
             int index;
             cs.GetClosestVObject(30, 10, out index);
             Assert.Equal(2, cs.VObjects[index].Category);
+            cs.Bitmap = new Bitmap(600, 20);
+            cs.GetClosestVObject(500, 10, out index);   // no object in that 256-pixel tile
+            Assert.Equal(65535, index);
+            cs.Bitmap = Halves();
 
             cs.SearchROS(SearchFor.Known);
             Bitmap map = cs.ReadObjectMap(Transforms.CategoryMap);
@@ -152,7 +210,7 @@ namespace Tests
             Assert.Equal(1, category);
 
             other.LoadVObjects(Path.Combine(dir, "objects.xml"));
-            Assert.Equal(36, other.VObjects.Count);
+            Assert.Equal(50, other.VObjects.Count);
             Assert.Equal(cs.VObjects[35].X, other.VObjects[35].X);
             Assert.Equal(cs.VObjects[35].Category, other.VObjects[35].Category);
         }
@@ -179,7 +237,31 @@ namespace Tests
             Assert.Equal(0, error);
             Assert.Equal(new Size(40, 20), code.Size);
             Assert.Equal(50, code.GetPixel(0, 0).R);
+            Assert.Equal(50, code.GetPixel(3, 3).R);   // every pixel of a block takes its component
             Assert.Equal(200, code.GetPixel(20, 0).R);
+        }
+
+        [Fact]
+        public void CodeBookWithoutUncertaintyCountsOnWithItsOwnNumbers()
+        {
+            // Strips of grey 0, 100, 50 and 250, one region wide each.
+            Bitmap bmp = new Bitmap(16, 4);
+            int[] greys = { 0, 100, 50, 250 };
+            for (int x = 0; x < 16; x++)
+                for (int y = 0; y < 4; y++)
+                    bmp.SetPixel(x, y, Color.FromArgb(greys[x / 4], greys[x / 4], greys[x / 4]));
+            CogniSight cs = new CogniSight(Platforms.Simulation);
+            cs.Bitmap = bmp;
+            cs.SizeROI_and_Blocks(4, 4, 2, 2);
+            cs.SetROS(0, 0, 16, 4);
+            cs.ROSSTEPX = 4;
+            cs.ROSSTEPY = 4;
+            cs.DalneZo.MAXIF = 300;
+            cs.BuildCodeBook(CatAllocationMode.Increment, true);
+            cs.MoveROI(12, 0);
+            int category;
+            cs.RecognizeROI(out category);
+            Assert.Equal(3, category);
         }
 
         [Fact]

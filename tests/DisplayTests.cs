@@ -23,12 +23,13 @@ namespace Tests
             Assert.Equal(Color.FromArgb(3, 2, 1), rgb.GetPixel(0, 0));
             Assert.Equal(Color.FromArgb(6, 5, 4), rgb.GetPixel(1, 0));
 
-            // A 4 x 4 mosaic: red 200 at odd rows and columns, blue 100 at even ones, green 50.
-            byte[] bayer = new byte[16];
+            // A 5 x 4 mosaic: red 200 at odd rows and columns, blue 100 at even ones, green 50.
+            // Its odd number of inner columns must not shift the next row's colours.
+            byte[] bayer = new byte[20];
             for (int y = 0; y < 4; y++)
-                for (int x = 0; x < 4; x++)
-                    bayer[y * 4 + x] = (byte)(y % 2 == 1 && x % 2 == 1 ? 200 : y % 2 == 0 && x % 2 == 0 ? 100 : 50);
-            Bitmap colour = display.BufferToBitmap(bayer, ColorSeries.ColorBayer, 4, 4, 1);
+                for (int x = 0; x < 5; x++)
+                    bayer[y * 5 + x] = (byte)(y % 2 == 1 && x % 2 == 1 ? 200 : y % 2 == 0 && x % 2 == 0 ? 100 : 50);
+            Bitmap colour = display.BufferToBitmap(bayer, ColorSeries.ColorBayer, 5, 4, 1);
             Assert.Equal(Color.FromArgb(200, 50, 100), colour.GetPixel(1, 1));
             Assert.Equal(Color.FromArgb(200, 50, 100), colour.GetPixel(2, 2));
             Assert.Equal(Color.FromArgb(0, 0, 0), colour.GetPixel(0, 0));   // the border is left black

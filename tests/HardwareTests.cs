@@ -50,6 +50,10 @@ namespace Tests
             camera.SHUTTER = 400;
             camera.SetWindow(0, 0, 100, 300);
             Assert.Equal(new[] { 1, 4, 96, 300, 300 }, new[] { camera.LEFT, camera.TOP, camera.WIDTH, camera.HEIGHT, camera.SHUTTER });
+            camera.HEIGHT = 600;
+            byte[] pixels; int width, height;
+            camera.ReadPixels(out pixels, out width, out height);
+            Assert.Equal(new[] { 480, 480 }, new[] { camera.HEIGHT, height });
             camera.TRIGGER = true;
             Assert.True(camera.TRIGGER);
             camera.STROBE_EN = true;
@@ -59,7 +63,6 @@ namespace Tests
             Assert.False(camera.STROBE_EN);
 
             camera.SetBinning(4);
-            byte[] pixels; int width, height;
             camera.ReadPixels(out pixels, out width, out height);
             Assert.Equal(new[] { 188, 120, 188 * 120 }, new[] { width, height, pixels.Length });
             camera.SaveProjectToFlash();
@@ -74,13 +77,17 @@ namespace Tests
             dz.GCR = 7;
             Assert.Equal(7, dz.GCR);
             dz.NSR = 0x10;
+            dz.BroadcastVector(new byte[] { 5, 6, 7, 8 });
             dz.BroadcastVector(new byte[] { 5, 6, 7 });
             byte[] vector;
             dz.Comm.Write(1, 0x0F, 1);          // the stand-in keeps no neurons: give it a count
-            dz.ReadNeuron(0, 2, out vector);
-            // The burst carries 5 and 6; the last component goes to the COMP register, which is
-            // word 0x01000001 of the stand-in's memory too.
-            Assert.Equal(new byte[] { 7, 6 }, vector);
+            dz.ReadNeuron(0, 3, out vector);
+            // The burst carries 5 and 6 and leaves the third word as it was; the last component
+            // goes to the COMP register, which is word 0x01000001 of the stand-in's memory too.
+            Assert.Equal(new byte[] { 7, 6, 7 }, vector);
+            dz.BroadcastVector((byte)1, new byte[] { 9, 4 });
+            dz.ReadNeuron(0, 3, out vector);
+            Assert.Equal(new byte[] { 4, 6, 7 }, vector);
 
             CogniSight cs = new CogniSight(Platforms.V1KU_board);
             cs.Bitmap = CogniSightTests.Halves();

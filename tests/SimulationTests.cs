@@ -105,6 +105,26 @@ namespace Tests
             Assert.Equal(12, cm.COMP);
             Assert.Equal(4, cm.AIF);
             Assert.Equal(0x8002, cm.CAT);
+
+            cm.NSR = 0;
+            Broadcast(cm, 0); cm.CAT = 1;
+            Broadcast(cm, 8);                   // fires 0x8001 and 1: one category
+            Assert.Equal(8, cm.NSR & 12);
+        }
+
+        [Fact]
+        public void SaveRestoreModeAppendsANeuronAfterTheLearnedOnes()
+        {
+            CMNK cm = new CMNK(8);
+            Broadcast(cm, 10, 10); cm.CAT = 1;
+            Broadcast(cm, 50, 50); cm.CAT = 2;
+            cm.NSR = 16;
+            cm.NCR = 1; cm.COMP = 5; cm.COMP = 90; cm.AIF = 15; cm.CAT = 9;
+            cm.NSR = 0;
+            Broadcast(cm, 100, 100);
+            Broadcast(cm, 5, 90);
+            Assert.Equal(0, cm.DIST);
+            Assert.Equal(9, cm.CAT);
         }
 
         [Fact]

@@ -117,12 +117,13 @@ namespace SeldaTec {
             set { 
                 nsr = value;
                 CompIndex = 0;
-                // Entering save-restore mode points the chain at the first free slot. Leaving it
-                // resets distances so a stale distance does not carry into the next recognition.
+                // Entering save-restore mode points the chain at the first free slot, with a new
+                // neuron. Leaving it resets distances so a stale distance does not carry into the
+                // next recognition.
                 if ((value & SR) == SR)
                 {
                     NeuronSRIndex = _neuronsCommitted;
-                    NeuronSR = NeuronRTL;
+                    NeuronSR = new NEURON();
                 }
                 else
                 {
@@ -449,10 +450,10 @@ namespace SeldaTec {
                         // stay clear.
                         if (cat == 65535)
                         {
-                            cat = Neurons[n].Category;
+                            cat = Neurons[n].Category & 0x7fff;
                             nsr = nsr | ID;
                         }
-                        else if (Neurons[n].Category != cat)
+                        else if ((Neurons[n].Category & 0x7fff) != cat)
                         {
                             nsr = nsr | UNC;
                             nsr = nsr & ~ID;

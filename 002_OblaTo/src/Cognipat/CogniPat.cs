@@ -172,7 +172,7 @@ namespace OblaTo.Cognipat
 			{
 				if (Items[i].CatLearn != 65535)
 				{
-					DalneZo.GCR = Items[i].Context;
+					DalneZo.NCR = Items[i].Context;
 					DalneZo.BroadcastVector(Items[i].Vector);
 					DalneZo.CAT = Items[i].CatLearn;
 				}
@@ -210,9 +210,7 @@ namespace OblaTo.Cognipat
 			NCOUNT_END = DalneZo.NCOUNT;
 
 			int j=0;
-			// Starting at 0, the first sample also logs a curve point whenever the knowledge was
-			// not empty.
-			NCOUNT_OLD = 0;
+			NCOUNT_OLD = NCOUNT_END;
 			do
 			{
 				NCOUNT_BEGIN = NCOUNT_END;
@@ -438,8 +436,7 @@ namespace OblaTo.Cognipat
 					{
                         i.Distance.Add(DIST);
                         CAT = DalneZo.CAT;
-						// Stored categories are masked to 15 bits. Accuracy below compares the
-						// unmasked CAT.
+						// Stored categories are masked to 15 bits, and so is the one accuracy compares.
 						i.Category.Add(CAT & 32767);
                         i.NeuronID.Add(DalneZo.NID);
                         // Only the first, closest response decides accuracy, and only for labelled
@@ -450,7 +447,7 @@ namespace OblaTo.Cognipat
 							// 65535.
 							if (i.CatLearn != 0)
 							{
-								if (CAT == i.CatLearn)
+								if ((CAT & 32767) == i.CatLearn)
 								{
 									i.Accuracy = (int)ACCURACY.Correct;
 								}
@@ -541,7 +538,7 @@ namespace OblaTo.Cognipat
 			int cat;
 			do
 			{
-                cat = DalneZo.CAT;
+                cat = DalneZo.CAT & 32767;
                 if (Maxcategory < cat)
 				{
                     Maxcategory = cat;
@@ -952,17 +949,6 @@ namespace OblaTo.Cognipat
 			bool Quantizing = false;
 
 
-			//Initialize few properties
-			foreach (PATTERN i in Items)
-			{
-				//Clear any results from previous test
-				i.RecoStatus = (int)STATUS.UNK;
-				i.Accuracy = (int)ACCURACY.NonApplicable;
-				i.Distance.Clear();
-				i.Category.Clear();
-				i.NeuronID.Clear();
-			}
-
 			//First, Load all patterns
 			DalneZo.FORGET = 0;
 			// Every item is first learned as category 1, with NSR set to 16, so that distances
@@ -970,7 +956,7 @@ namespace OblaTo.Cognipat
 			DalneZo.NSR = 16;
             foreach (PATTERN i in Items)
             {
-                DalneZo.GCR = i.Context;
+                DalneZo.NCR = i.Context;
                 DalneZo.BroadcastVector(i.Vector);
                 DalneZo.CAT = 1;
             }
@@ -1009,6 +995,16 @@ namespace OblaTo.Cognipat
 
 			do
 			{
+				//Initialize few properties
+				foreach (PATTERN i in Items)
+				{
+					//Clear any results from previous test
+					i.RecoStatus = (int)STATUS.UNK;
+					i.Accuracy = (int)ACCURACY.NonApplicable;
+					i.Distance.Clear();
+					i.Category.Clear();
+					i.NeuronID.Clear();
+				}
 				DalneZo.FORGET = 0;
 				DalneZo.MAXIF = MaxIf;
 				DalneZo.MINIF = MinIf;

@@ -380,9 +380,7 @@ namespace OblaTo.Cognisight
                 {
                     Comm.Write(1, 0x13, _rwidth);
                 }
-                // The column count follows the width only when the width exceeds the block width.
-                // Otherwise the last count is kept.
-                if (_rwidth > _bwidth)
+                if (_rwidth >= _bwidth)
                 {
                     _hb = _rwidth / _bwidth;
                 }
@@ -421,7 +419,7 @@ namespace OblaTo.Cognisight
                 {
                     Comm.Write(1, 0x14, _rheight);
                 }
-                if (_rheight > _bheight)
+                if (_rheight >= _bheight)
                 {
                     _vb = _rheight / _bheight;
                 }
@@ -439,8 +437,7 @@ namespace OblaTo.Cognisight
             }
             set
             {
-                // The colour series and image buffer are rebuilt only when the method changes. The
-                // odd-size rule is checked against the method held before this assignment.
+                // The colour series and image buffer are rebuilt only when the method changes.
                 if ((int)_rfeat != value)
                 {
                     switch ((FET)value)
@@ -459,7 +456,7 @@ namespace OblaTo.Cognisight
                             break;
                     }
 
-                    if (_rfeat == FET.SpiralBW | _rfeat == FET.SpiralBayer)
+                    if ((FET)value == FET.SpiralBW | (FET)value == FET.SpiralBayer)
                     {
                         int rem;
                         Math.DivRem(_rwidth, 2, out rem);
@@ -581,7 +578,7 @@ namespace OblaTo.Cognisight
             {
                 if (_platform == Platforms.Simulation | _platform == Platforms.CBX_board)
                 {
-                    return _rcat;
+                    return _rcat & 0x7fff;
                 }
                 else
                 {
@@ -613,6 +610,8 @@ namespace OblaTo.Cognisight
                 _rheight = 220;
                 _bwidth = 20;
                 _bheight = 20;
+                _hb = _rwidth / _bwidth;
+                _vb = _rheight / _bheight;
                 if (_platform == Platforms.V1KU_board)
                 {
                     Comm.Write(1, 0x1F, value);
@@ -1453,7 +1452,7 @@ namespace OblaTo.Cognisight
                     int rem = Wblock & 0x0001;
                     if (rem == 1)
                     {
-                        Wblock--;
+                        Wblock++;
                     }
                 }
                 Hblock = Wblock;
@@ -1532,17 +1531,16 @@ namespace OblaTo.Cognisight
         {
             try
             {
-                // The move is rejected if the region would pass the right or bottom edge. The left
-                // is set before the top is checked, so a bad Y leaves the new X in place.
+                // The move is rejected if the region would pass the right or bottom edge.
                 if (X + _rwidth > _bitmap.Width)
                 {
                     throw new NotSupportedException("Region out of image");
                 }
-                ROILEFT = X;
                 if (Y + _rheight > _bitmap.Height)
                 {
                     throw new NotSupportedException("Region out of image");
                 }
+                ROILEFT = X;
                 ROITOP = Y;
             }
             catch (Exception ex)
@@ -1736,6 +1734,7 @@ namespace OblaTo.Cognisight
                     }
                 }
             }
+            ROILEFT = X;
             ROITOP = Y;
             CATL = Category;
         }
@@ -2111,12 +2110,11 @@ namespace OblaTo.Cognisight
             int status = 0;
 
             CATL = Category;
-            // Positions stop before the far edge minus the region size, so the region always stays
-            // inside the search area.
-            for (int j = ROSTOP; j < ROSTOP + ROSHEIGHT - ROIHEIGHT; j += ROSSTEPY)
+            // Positions run up to the last one where the region fits inside the search area.
+            for (int j = ROSTOP; j <= ROSTOP + ROSHEIGHT - ROIHEIGHT; j += ROSSTEPY)
             {
                 ROITOP = j;
-                for (int i = ROSLEFT; i < ROSLEFT + ROSWIDTH - ROIWIDTH; i += ROSSTEPX)
+                for (int i = ROSLEFT; i <= ROSLEFT + ROSWIDTH - ROIWIDTH; i += ROSSTEPX)
                 {
                     ROILEFT = i;
                     // With category 0 every position is learned as background. Otherwise a
@@ -2565,10 +2563,10 @@ namespace OblaTo.Cognisight
             {
                 for (int j = 0; j < Centroids.Count; j++)
                 {
-                    // Only centroids of the same non-zero category that lie in different 256-pixel
-                    // tiles are merged here, since objects in the same tile were already clustered
-                    // by distance.
-                    if (i != j && Centroids[i].Category == Centroids[j].Category && Centroids[i].Category != 0 && (((Centroids[i].Y & 0xff00) >> 8) * q_nbr + ((Centroids[i].X & 0xff00) >> 8) != ((Centroids[j].Y & 0xff00) >> 8) * q_nbr + ((Centroids[j].X & 0xff00) >> 8)))
+                    // Only centroids of the same category, not yet merged away, that lie in
+                    // different 256-pixel tiles are merged here, since objects in the same tile
+                    // were already clustered by distance.
+                    if (i != j && Centroids[i].Category == Centroids[j].Category && Centroids[i].Category != -1 && (((Centroids[i].Y & 0xff00) >> 8) * q_nbr + ((Centroids[i].X & 0xff00) >> 8) != ((Centroids[j].Y & 0xff00) >> 8) * q_nbr + ((Centroids[j].X & 0xff00) >> 8)))
                     {
                         double pow1 = Math.Pow((double)(Centroids[j].X - Centroids[i].X), 2);
                         double pow2 = Math.Pow((double)(Centroids[j].Y - Centroids[i].Y), 2);
@@ -2578,7 +2576,8 @@ namespace OblaTo.Cognisight
                             int restax = Centroids[i].Left + Centroids[i].Width;
                             int restay = Centroids[i].Top + Centroids[i].Height;
                             // Merging keeps centroid i at the midpoint of the two and the union of
-                            // their boxes. Centroid j is marked with category 0 for removal.
+                            // their boxes. Centroid j is marked with category -1, which no
+                            // category takes, for removal.
                             Centroids[i].X = (Centroids[i].X + Centroids[j].X) / 2;
                             Centroids[i].Y = (Centroids[i].Y + Centroids[j].Y) / 2;
                             Centroids[i].Left = Math.Min(Centroids[i].Left, Centroids[j].Left);
@@ -2586,11 +2585,11 @@ namespace OblaTo.Cognisight
                             Centroids[i].Width = Math.Max(restax, Centroids[j].Left + Centroids[j].Width) - Centroids[i].Left;
                             Centroids[i].Height = Math.Max(restay, Centroids[j].Top + Centroids[j].Height) - Centroids[i].Top;
 
-                            Centroids[j].Category = 0;
+                            Centroids[j].Category = -1;
                         }
                     }
                 }
-                Centroids.RemoveAll(v => v.Category == 0);
+                Centroids.RemoveAll(v => v.Category == -1);
             }
         }
         
@@ -2666,10 +2665,9 @@ namespace OblaTo.Cognisight
             cm.LCOMP = (byte)(Y & 0xff);
             int distance = cm.DIST;
             // Objects are stored with category index+1, so the winner maps back to its list index.
-            // With no object stored the default index stays 0xffff only because of the early
-            // return above.
-            int category = cm.CAT & 0x7fff;
-            Index = category - 1;
+            // With no object in the query's tile the index stays 0xffff.
+            int category = cm.CAT;
+            if (category != 0xffff) Index = (category & 0x7fff) - 1;
             cm.NSR = 0;
             cm.Clear();
         }
@@ -3506,8 +3504,8 @@ namespace OblaTo.Cognisight
             int count = 0;
         
             // Positions run up to the last one where the whole region fits inside the search area.
-            int xmax = _aleft + _awidth - _rwidth - 1;
-            int ymax = _atop + _aheight - _rheight - 1;
+            int xmax = _aleft + _awidth - _rwidth;
+            int ymax = _atop + _aheight - _rheight;
             for (int j = _atop; j <= ymax; j += _stepy)
             {
                 _rtop = j;
@@ -3644,17 +3642,17 @@ namespace OblaTo.Cognisight
                             //The following has only the advantage for the eye to distinct objects that would otherwise be merged 
                             if (WithoutUncertainty)
                         {
-                            CatAlloc = ROICAT;
+                            int RecoCat = ROICAT;
                             if (NSR == DalneZo.NSR_UNCERTAIN)
                             {
-                                CATL = CatAlloc;
+                                CATL = RecoCat;
                                 CSR = 0x04; //increase micro-category
                             }
                             if (NSR == DalneZo.NSR_IDENTIFIED && DalneZo.NCOUNT == 1)  //WIN NEIGHB NSR_IDENTIFIED
                             {
                                 CATL = 0;
                                 CSR = 0x04;
-                                CATL = CatAlloc;
+                                CATL = RecoCat;
                                 CSR = 0x04; //this will improve the recognition rate allow to learn multiple patterns
                             }
                         }
@@ -3708,8 +3706,8 @@ namespace OblaTo.Cognisight
                 {
                     DalneZo.NSR = 0;
                 }
-                // The area is tiled in region-sized steps with no overlap. Each tile is painted
-                // with its winning neuron's components, one per pixel, row by row.
+                // The area is tiled in region-sized steps with no overlap. Each pixel of a tile is
+                // painted with its winning neuron's component for the block it lies in.
                 for (int j = _atop, v = 0; j <= _atop + _aheight - _rheight; j += _rheight, v++)
                 {
                     ROITOP = j;
@@ -3720,11 +3718,11 @@ namespace OblaTo.Cognisight
                         // The summed distances are returned as the reconstruction error.
                         Error += ROIDIST;
                         Neuron = DalneZo.NID;
-                        Modif = 0;
                         for (int L = 0; L < _rheight; L++)
                         {
                             for (int C = 0; C < _rwidth; C++)
                             {
+                                Modif = L / _bheight * _hb + C / _bwidth;
                                 Byte* Pixel = Source + (v * _rheight + L) * CodeImageData.Stride + (h * _rwidth + C) * 3;
                                 // Tiles where no neuron fired are painted black.
                                 if (Neuron == 0xffff)
@@ -3739,7 +3737,6 @@ namespace OblaTo.Cognisight
                                     *(Pixel + 1) = Neurons[Neuron - 1, Modif + 1]; //G
                                     *(Pixel + 2) = Neurons[Neuron - 1, Modif + 1]; //R
                                 }
-                                Modif++;
                             }
                         }
                     }

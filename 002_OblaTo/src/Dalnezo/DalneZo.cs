@@ -527,15 +527,13 @@ namespace OblaTo.Dalnezo
                 // Permit to broadcast the pattern up to 256 components with one write instruction
                 byte[] NwBytes = new byte[510];
                 // Sends len-1 components, each as a 16-bit word with a zero high byte; a 3-byte
-                // vector fills bytes 0..5 and the rest stays zero.
+                // vector sends bytes 0..3.
                 for (int i = 0; i < len - 1; i++)
                 {
                     NwBytes[i * 2] = 0x00;
                     NwBytes[i * 2 + 1] = Vector[i];
                 }
-                // Always sends 510 bytes (255 words), whatever len is, so the components after
-                // len-1 go out as zeros.
-                Comm.Write_Memory(0x01000001, (uint)510, NwBytes);
+                Comm.Write_Memory(0x01000001, (uint)((len - 1) * 2), NwBytes);
             }
             else  // no burst with DalneZo
             {
@@ -586,9 +584,7 @@ namespace OblaTo.Dalnezo
                     NwBytes[i * 2] = 0x00;
                     NwBytes[i * 2 + 1] = Vector[i];
                 }
-                // As in the overload without a context, this always sends 510 bytes, padding with
-                // zeros after len-1 components.
-                Comm.Write_Memory(0x01000001, (uint)510, NwBytes);
+                Comm.Write_Memory(0x01000001, (uint)((len - 1) * 2), NwBytes);
             }
             else  // no burst with DalneZo
             {

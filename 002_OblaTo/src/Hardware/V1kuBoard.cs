@@ -169,13 +169,12 @@ namespace OblaTo.Hardware
         {
             set
             {
-                // The clamp to 480 applies only to register 3. Register 114 of module 6 and the
-                // shutter check below still receive the unclamped value.
+                // Heights above 480 are clamped to 480 for every register and the shutter check.
                 if (value > 480)
                 {
-                    Comm.Write(4, 3, 480);
+                    value = 480;
                 }
-                else { Comm.Write(4, 3, value); }
+                Comm.Write(4, 3, value);
                 Comm.Write(6, 114, value); //sets the number of output rows HOUT
 
                 // If the shutter is larger than the new height, AGC is turned off and the shutter

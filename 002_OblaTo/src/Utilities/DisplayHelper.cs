@@ -299,11 +299,11 @@ namespace OblaTo.Utilities
                     int checkerboardC = 1;
 
                     #region Loop through the buffer
-                    // The pattern phase starts at 1,1 for pixel (1,1). The column phase is not
-                    // reset at the end of a row, so on an even number of inner columns every row
-                    // starts on the same phase.
+                    // The pattern phase starts at 1,1 for pixel (1,1), and every row starts on the
+                    // same column phase.
                     for (int i = 1; i < Height - 1; i++)//rows
                     {
+                        checkerboardC = 1;
                         for (int j = 1; j < Width - 1; j++)//columns
                         {
                             loc = i * Width + j;
