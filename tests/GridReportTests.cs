@@ -50,18 +50,26 @@ namespace Tests
             Assert.Equal(0, fileRows);
             Assert.Equal("", Row(gv, 0)[0]);                 // only the blank new-row line is left
 
+            Ui.Answer(gv, "openFD", csv);                      // after a delete and a clear
+            Ui.Click(gv, "tsLoad");
+            Assert.Equal(2, fileRows);
+            Assert.Equal(new[] { "b.png", "2", "2", "" }, Row(gv, 1));
+
             string txt = Path.ChangeExtension(csv, "txt");
             File.WriteAllLines(txt, new[] { "Image Blue", "c.png 3", "d.png 4" });
-            gv = new GVGridView();          // Mono's grid drops rows loaded after that history
-            gv.NewFile += (s, e) => fileRows = e.n;
             gv.SelectedRowChanged += (s, e) => selected = e.RowIndex;
             Ui.Answer(gv, "openFD", txt);
             Ui.Click(gv, "tsLoad");
-            Assert.Equal(2, fileRows);
             Assert.Equal(new[] { "d.png", "4" }, Row(gv, 1));
 
-            Ui.Call(gv, "Report_RowHeaderMouseClick", null, new DataGridViewCellMouseEventArgs(-1, 1, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
-            Assert.Equal(1, selected);
+            Form form = new Form();
+            form.Controls.Add(gv);
+            form.Show();
+            DataGridView grid = (DataGridView)Ui.Field(gv, "Report");
+            Ui.ClickRowHeader(grid, 0);
+            Assert.Equal(0, selected);
+            Assert.Equal(0, grid.CurrentRow.Index);
+            form.Dispose();
         }
 
         [Fact]
@@ -73,9 +81,10 @@ namespace Tests
             gv.AddRow(new[] { "4", "", "6" });
             int cols = 0, rows = 0; int[,] data = null;
             gv.ReadData(ref cols, ref rows, ref data);
-            Assert.Equal(2, cols);                             // the last column is left out
+            Assert.Equal(3, cols);
             Assert.Equal(2, rows);
             Assert.Equal(4, data[0, 1]);
+            Assert.Equal(6, data[2, 1]);
             Assert.Equal(65535, data[1, 1]);                   // an empty cell
 
             gv.WriteData(1, 0, new int[,] { { 8, 9 }, { 10, 11 }, { 12, 13 } });
@@ -89,6 +98,7 @@ namespace Tests
             Assert.Equal("40", cell);
             gv.WriteSelectedRow(new[] { "x", "y" });
             Assert.Equal(new[] { "x", "y", "11" }, Row(gv, 1));
+            Assert.Equal("2", ((ToolStripTextBox)Ui.Field(gv, "tsCount")).Text);
 
             gv.Clear();
             gv.ReadData(ref cols, ref rows, ref data);

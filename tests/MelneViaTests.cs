@@ -130,17 +130,58 @@ namespace Tests
             Assert.Equal(2, CS.VObjects.Count);
             Assert.True(File.Exists(Path.Combine(Dir, "Temp_spots.png")));
 
-            LoadPicture(Picture("other.png"));
+            string other = Path.Combine(Path.GetTempPath(), "other.bmp");   // larger, 24-bit
+            using (Bitmap bmp = new Bitmap(400, 320, PixelFormat.Format24bppRgb))
+            {
+                using (Graphics g = Graphics.FromImage(bmp)) g.Clear(Color.FromArgb(30, 160, 30));
+                bmp.Save(other, ImageFormat.Bmp);
+            }
+            LoadPicture(other);
             Assert.Empty(CS.VObjects);
-            GridReport.GVGridView report = Get<GridReport.GVGridView>("gvImageReport");
-            report.SelectRow(0);
-            Ui.Call(report, "Report_RowHeaderMouseClick", null, new DataGridViewCellMouseEventArgs(-1, 0, 0, 0, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0)));
+            PictureBox view = Get<PictureBox>("picViewPort");
+            view.Refresh();
+            using (Bitmap shown = new Bitmap(1, 1))                           // what the screen shows
+            {
+                using (Graphics g = Graphics.FromImage(shown)) g.CopyFromScreen(view.PointToScreen(new Point(50, 50)), Point.Empty, shown.Size);
+                Assert.Equal(Color.FromArgb(30, 160, 30).ToArgb(), shown.GetPixel(0, 0).ToArgb());
+            }
+            Mouse("picViewPort_MouseMove", MouseButtons.None, 390, 310);
+            Ui.Click(main, "btCount");
+
+            Ui.ClickRowHeader((DataGridView)Ui.Field(Get<GridReport.GVGridView>("gvImageReport"), "Report"), 0);
             Assert.Equal("spots.png", Get<string>("_imageFileName"));
             Assert.Equal(2, CS.VObjects.Count);
 
             Get<ToolStripComboBox>("comboShowVO").SelectedIndex = 0;
             Ui.Click(main, "tsRefresh");
             Assert.True(CS.VObjects.Count > 2);                 // every point, not spots
+        }
+
+        [Fact]
+        public void LimitedRegionFollowsClicksAndTheThumbnail()
+        {
+            Start(true);
+            Teach();
+            string large = Path.Combine(Path.GetTempPath(), "large.png");
+            using (Bitmap bmp = new Bitmap(2000, 2000))
+            {
+                using (Graphics g = Graphics.FromImage(bmp)) g.Clear(Color.White);
+                bmp.Save(large, ImageFormat.Png);
+            }
+            LoadPicture(large);
+            Mouse("picViewPort_MouseClick", MouseButtons.Left, 1990, 1990);
+            Assert.Equal(new Point(1872, 1872), Get<Rectangle>("ROSltd").Location);   // inside the image
+
+            Panel panel = Get<Panel>("panelViewPort");
+            panel.AutoScrollPosition = new Point(500, 500);
+            Mouse("picViewPort_MouseClick", MouseButtons.Left, 600, 500 + panel.ClientSize.Height - 10);
+            Assert.Equal(-500, panel.AutoScrollPosition.X);    // only the bottom edge was crossed
+
+            Mouse("picSource_MouseMove", MouseButtons.Left, 15, 15);
+            Mouse("picSource_MouseUp", MouseButtons.Left, 15, 15);
+            Mouse("picSource_MouseMove", MouseButtons.Left, 0, 0);
+            Mouse("picSource_MouseUp", MouseButtons.Left, 0, 0);
+            Assert.Equal(Point.Empty, Get<Rectangle>("ROSltd").Location);
         }
 
         [Fact]
@@ -179,6 +220,7 @@ namespace Tests
             Teach();
             Ui.Click(main, "MenuNewPrj");
             Assert.Equal(0, CS.DalneZo.NCOUNT);
+            Assert.Equal("0", Get<ToolStripTextBox>("txNcount").Text);
             VisualExpert expert = Get<VisualExpert>("Expert");
             Assert.Equal(new[] { 5, 5, 3 }, new[] { expert.Width, expert.Height, expert.FeatureId });
             Assert.Equal(new[] { "Cursor", "Color1" }, expert.CategoryNames.ToArray());
@@ -210,20 +252,34 @@ namespace Tests
         {
             Start(true);
             Teach();
-            string project = Path.Combine(Dir, "Projects", "red.csp");
+            Get<VisualExpert>("Expert").FeatureParameters[4] = 250;   // a resolution not in the list
+            string project = Path.Combine(Dir, "Projects", "red.v2.csp");
             Ui.Answer(main, "saveFD", project);
             Ui.Click(main, "MenuSaveAsPrj");
             Assert.True(File.Exists(Path.ChangeExtension(project, "xml")));
-            Assert.Equal(new[] { "red", "Select new file" }, Get<ComboBox>("comboPrj").Items.Cast<string>().ToArray());
+            ComboBox list = Get<ComboBox>("comboPrj");
+            Assert.Equal(new[] { "red.v2", "Select new file" }, list.Items.Cast<string>().ToArray());
+            Ui.Answer(main, "saveFD", Path.Combine(Dir, "Projects", "blue.csp"));
+            Ui.Click(main, "MenuSaveAsPrj");
             Ui.Click(main, "btCount");
 
             Ui.Click(main, "btForgetAll");
-            Ui.Answer(main, "openFD", project);
-            Ui.Click(main, "MenuLoadPrj");
+            Get<ToolStripComboBox>("comboShowVO").SelectedIndex = 0;
+            list.SelectedIndex = list.Items.IndexOf("red.v2");
+            Ui.Call(main, "comboPrj_DropDownClosed", null, EventArgs.Empty);
             Assert.Equal(1, CS.DalneZo.NCOUNT);
             Assert.Equal(1, Get<ToolStripComboBox>("comboShowVO").SelectedIndex);
+            Assert.Equal(2, CS.VObjects.Count);                 // the limited region's spots, not points
+            Assert.Equal("custom (250 dpi)", Get<ComboBox>("comboDPI").SelectedItem);
 
-            main.FormClosing -= (FormClosingEventHandler)Delegate.CreateDelegate(typeof(FormClosingEventHandler), main, "FrMain_FormClosing");
+            string png = Path.Combine(home, "saved.png");
+            Ui.Answer(main, "saveFD", png);
+            Ui.Click(main, "btSaveImage");
+            File.Delete(Path.ChangeExtension(project, "xml"));
+            Ui.Click(main, "MenuSavePrj");                     // the project loaded, not the image
+            Assert.True(File.Exists(Path.ChangeExtension(project, "xml")));
+            using (Image saved = Image.FromFile(png)) Assert.Equal(new Size(200, 160), saved.Size);
+
             Ui.Click(main, "MenuExit");
             Assert.True(File.Exists(Path.Combine(Dir, "Projects", "Last.csp")));
             Assert.True(File.Exists(Path.Combine(Dir, "Projects", "Last.xml")));
@@ -278,9 +334,16 @@ namespace Tests
             Assert.Equal("1", ((TextBox)Ui.Field(knowledge, "txncount")).Text);
 
             string objects = Path.Combine(home, "objects.xml");
+            Mouse("picViewPort_MouseClick", MouseButtons.Left, 140, 90);   // the limited region at 76, 26
+            int x = CS.VObjects[0].X;
             Ui.Answer(main, "saveFD", objects);
             Ui.Call(main, "btExportVO_Click", null, EventArgs.Empty);
             Assert.True(File.Exists(objects));
+            File.Delete(objects);
+            Ui.Answer(main, "saveFD", null);
+            Ui.Call(main, "btExportVO_Click", null, EventArgs.Empty);
+            Assert.False(File.Exists(objects));                 // cancelled
+            Assert.Equal(x, CS.VObjects[0].X);
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Tests
             owner.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(owner, args);
         }
 
-        /// <summary>The next time the dialog shows, it is answered with this path.</summary>
+        /// <summary>The next time the dialog shows, it is answered with this path, or cancelled for null.</summary>
         public static void Answer(object owner, string dialogName, string path)
         {
             FileDialog dialog = (FileDialog)Field(owner, dialogName);
@@ -38,10 +38,22 @@ namespace Tests
             timer.Tick += delegate
             {
                 timer.Stop();
+                if (path == null)
+                {
+                    ((Button)Field(dialog, "cancelButton")).PerformClick();
+                    return;
+                }
                 ((ComboBox)Field(dialog, "fileNameComboBox")).Text = path;
                 ((Button)Field(dialog, "openSaveButton")).PerformClick();
             };
             timer.Start();
+        }
+
+        /// <summary>A left click on the header of a grid's row, as the grid itself takes it.</summary>
+        public static void ClickRowHeader(DataGridView grid, int row)
+        {
+            System.Drawing.Rectangle header = grid.GetCellDisplayRectangle(-1, row, false);
+            Call(grid, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, header.X + 4, header.Y + 4, 0));
         }
     }
 }

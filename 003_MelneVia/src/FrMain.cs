@@ -40,6 +40,7 @@ namespace MelneVia
         private int CatReco = 0;
         private int CatLearn = 65535;
         string _directory;
+        private string _projectFileName = "";  // the project last saved or loaded
         private string _imageFileName = "";
         private Image _image;
         private Font myFont = new System.Drawing.Font("Arial", 8);
@@ -152,6 +153,8 @@ namespace MelneVia
 
         private void FrMain_FormClosing(object sender, FormClosingEventArgs e)
         {
+            // Mono's Application.Exit raises FormClosing again, so the handler runs only once.
+            FormClosing -= FrMain_FormClosing;
             Application.Exit();
         }
         
@@ -170,11 +173,14 @@ namespace MelneVia
             CS.VObjects.Clear();
             if (CS.DalneZo.NCOUNT != 0)
             {
+                // The region may still stand where it was in a larger image.
+                CS.MoveROI(Math.Min(CS.ROILEFT, _image.Width - CS.ROIWIDTH), Math.Min(CS.ROITOP, _image.Height - CS.ROIHEIGHT));
                 CS.CSR = OblaTo.Registers.ControlRegisters.RECO;
                 CatReco = CS.ROICAT;
             }
 
-            picViewPort.Image = _image;
+            // Mono draws a 24-bit image only when zoomed, so the view port gets a 32-bit copy.
+            picViewPort.Image = new Bitmap(_image);
             Application.DoEvents();
             ROS_ID = 0;            
         }
@@ -358,21 +364,24 @@ namespace MelneVia
 
         private void btExportVO_Click(object sender, EventArgs e)
         {            
+            saveFD.Filter = "Object files (*.xml)|*.xml";
+            saveFD.CheckFileExists = false;
+            if (saveFD.ShowDialog() == DialogResult.Cancel)
+            {
+                return;
+            }
+            // The coordinates are saved relative to ROSltd, and the objects are shifted back.
             for (int i = 0; i < CS.VObjects.Count; i++)
             {
-                // Object coordinates are shifted in place relative to ROSltd, so exporting twice
-                // shifts them twice.
                 CS.VObjects[i].X -= ROSltd.Left;
                 CS.VObjects[i].Y -= ROSltd.Top;
             }
-            saveFD.Filter = "Object files (*.xml)|*.xml";
-            saveFD.CheckFileExists = false;
-            saveFD.ShowDialog();
-            if (saveFD.FileName.Length > 0)
+            CS.SaveVObjects(saveFD.FileName);
+            for (int i = 0; i < CS.VObjects.Count; i++)
             {
-                CS.SaveVObjects(saveFD.FileName);
+                CS.VObjects[i].X += ROSltd.Left;
+                CS.VObjects[i].Y += ROSltd.Top;
             }
-            
         }
 
         private void tsCatList_SelectedIndexChanged(object sender, EventArgs e)
@@ -550,11 +559,12 @@ namespace MelneVia
                     break;
                 }
             }
-            // A project dpi that is not in the list gets a new entry. It is not selected here.
+            // A project dpi that is not in the list gets a new entry, which is selected.
             if (comboDPI.SelectedIndex == -1)
             {
                 scanInfo.Add(new SCANNERINFO(Expert.FeatureParameters[4], "Project custom dpi"));
                 comboDPI.Items.Add("custom (" + Expert.FeatureParameters[4].ToString() + " dpi)");
+                comboDPI.SelectedIndex = comboDPI.Items.Count - 1;
             }
             
             // Update color settings
@@ -772,15 +782,8 @@ namespace MelneVia
             int newX = ROSgr.X * (_image.Width / picSource.Width);
             int newY = ROSgr.Y * (_image.Height / picSource.Height);
             panelViewPort.AutoScrollPosition = new Point(newX, newY);
-            // ROSltd only moves right or down here, never back toward the origin.
-            if (ROSltd.X < newX)
-            {
-                ROSltd.X = newX;
-            }
-            if (ROSltd.Y < newY)
-            {
-                ROSltd.Y = newY;
-            }                        
+            ROSltd.X = newX;
+            ROSltd.Y = newY;
            
             picViewPort.Refresh();            
         }
@@ -861,17 +864,19 @@ namespace MelneVia
                 return;
             }
 
+            int Indx = 0xffff, vx, vy, vc;
             if ((Control.ModifierKeys == Keys.Shift) & (CS.VObjects.Count != 0))
             {
-                int Indx = 0, vx, vy, vc;
-                
-                // The cursor jumps to the nearest object, and the ROI is recentred on it for
-                // inspection.
                 CS.GetClosestVObject(e.X, e.Y, out Indx);
+            }
+            // The cursor jumps to the nearest object in the clicked tile, if any, and the ROI is
+            // recentred on it for inspection.
+            if (Indx != 0xffff)
+            {
                 vx = CS.VObjects[Indx].X;
                 vy = CS.VObjects[Indx].Y;
                 vc = CS.VObjects[Indx].Category;                 
-                Cursor.Position = new Point(vx, vy);
+                Cursor.Position = picViewPort.PointToScreen(new Point(vx, vy));
                 ROIgr.X = vx - (ROIgr.Width >> 1);
                 ROIgr.Y = vy - (ROIgr.Height >> 1);
                 CatReco = vc;
@@ -882,8 +887,7 @@ namespace MelneVia
                 ROIgr.X = e.X;
                 ROIgr.Y = e.Y;                
             }
-            // ROSltd is centred on the ROI and clamped at 0. At the far edge it is set to half its
-            // width back from the edge.
+            // ROSltd is centred on the ROI and kept inside the image.
             ROSltd.X = ROIgr.X - (ROSltd.Width >> 1);
             if (ROSltd.X < 0)
             {
@@ -892,7 +896,7 @@ namespace MelneVia
 
             if (ROSltd.X + ROSltd.Width > _image.Width)
             {
-                ROSltd.X = _image.Width - (ROSltd.Width >> 1);
+                ROSltd.X = _image.Width - ROSltd.Width;
             }
 
             ROSltd.Y = ROIgr.Y - (ROSltd.Height >> 1);
@@ -903,14 +907,14 @@ namespace MelneVia
 
             if (ROSltd.Y + ROSltd.Height > _image.Height)
             {
-                ROSltd.Y = _image.Height - (ROSltd.Height >> 1);
+                ROSltd.Y = _image.Height - ROSltd.Height;
             }
 
             // The panel is scrolled only if ROSltd is outside the visible area. AutoScrollPosition
             // reads back as negative, so Math.Abs is used.
             bool shift = false;
-            int x = panelViewPort.AutoScrollPosition.X;
-            int y = panelViewPort.AutoScrollPosition.Y;
+            int x = -panelViewPort.AutoScrollPosition.X;
+            int y = -panelViewPort.AutoScrollPosition.Y;
             if (ROSltd.X < Math.Abs(panelViewPort.AutoScrollPosition.X))
             {
                 x = Math.Abs(ROSltd.X);
@@ -1000,6 +1004,7 @@ namespace MelneVia
                 return;
             }
 
+            _projectFileName = saveFD.FileName;
             CS.SaveProject(saveFD.FileName);
             string filename = Path.ChangeExtension(saveFD.FileName, "xml");
             Expert.Save(filename);
@@ -1008,18 +1013,15 @@ namespace MelneVia
 
         public void MenuSavePrj_Click(object sender, EventArgs e)
         {
-            // With no existing target file, Save behaves like Save As.
-            if (!File.Exists(saveFD.FileName))
+            // Save writes the project last saved or loaded; with none, it behaves like Save As.
+            if (!File.Exists(_projectFileName))
             {
-                saveFD.Filter = "Project files (*.csp)|*.csp";                
-                if (saveFD.ShowDialog() == DialogResult.Cancel)
-                {
-                    return;
-                }
+                MenuSaveAsPrj_Click(sender, e);
+                return;
             }
 
-            CS.SaveProject(saveFD.FileName);
-            string filename = Path.ChangeExtension(saveFD.FileName, "xml");
+            CS.SaveProject(_projectFileName);
+            string filename = Path.ChangeExtension(_projectFileName, "xml");
             Expert.Save(filename);
             UpdateComboPrjList();
         }
@@ -1074,6 +1076,8 @@ namespace MelneVia
             Expert = new VisualExpert();            			
 			// Erase DalneZo
             CS.DalneZo.FORGET = 0;
+            txNcount.Text = "0";
+            _projectFileName = "";
             
 			// Set and apply default expert parameters
             Expert.Width = 5;
@@ -1110,12 +1114,7 @@ namespace MelneVia
             comboPrj.Items.Clear();
             foreach (string s in prjFiles)
             {
-                FileInfo finfo = new FileInfo(s);
-                string itemName = finfo.Name;
-                // Only the text before the first dot is kept, so a name such as a.b.csp is listed
-                // as a and then fails to reload.
-                string[] itemfields = itemName.Split('.');                
-                comboPrj.Items.Add(itemfields[0]);
+                comboPrj.Items.Add(Path.GetFileNameWithoutExtension(s));
             }
             comboPrj.Items.Add("Select new file");
         }
@@ -1151,6 +1150,7 @@ namespace MelneVia
                 // The knowledge is loaded first. The expert XML is optional; if it is missing, the
                 // current expert is applied again.
                 CS.LoadProject(FileName);
+                _projectFileName = FileName;
                 // Update knowledge models edit box
                 txNcount.Text = CS.DalneZo.NCOUNT.ToString();
                 string filename = Path.ChangeExtension(FileName, "xml");
@@ -1159,9 +1159,8 @@ namespace MelneVia
                     Expert.Load(filename);
                 }
 
-                ApplyExpertSettings(Expert);
                 // With neurons present, the view shows spots. Changing SelectedIndex in code does
-                // not raise DropDownClosed.
+                // not raise DropDownClosed. It is set before the expert recognises in that mode.
                 if (txNcount.Text != "0")
                 {
                     // Show RECO
@@ -1171,6 +1170,7 @@ namespace MelneVia
                 {                    
                     comboShowVO.SelectedIndex = 0;
                 }
+                ApplyExpertSettings(Expert);
 
                 // Redraw ROS pic
                 picViewPort.Refresh();

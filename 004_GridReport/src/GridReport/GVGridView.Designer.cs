@@ -162,7 +162,7 @@ namespace GridReport
             this.Report.RowHeadersWidthSizeMode = System.Windows.Forms.DataGridViewRowHeadersWidthSizeMode.AutoSizeToDisplayedHeaders;
             this.Report.Size = new System.Drawing.Size(490, 235);
             this.Report.TabIndex = 3;
-            this.Report.RowHeaderMouseClick += new System.Windows.Forms.DataGridViewCellMouseEventHandler(this.Report_RowHeaderMouseClick);
+            this.Report.MouseClick += new System.Windows.Forms.MouseEventHandler(this.Report_MouseClick);
             //column1    
             this.Column1.HeaderText = "Column1";
             this.Column1.Name = "Column1";

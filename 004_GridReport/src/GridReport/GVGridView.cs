@@ -175,6 +175,9 @@ namespace GridReport
             // Same separator rule as saving.
             if (f.Extension == ".csv") Sep = ','; else Sep = ' ';
 
+            // The rows go before the columns: Mono's grid otherwise blanks the last row loaded
+            // after some histories of deletes.
+            Report.Rows.Clear();
             Report.Columns.Clear();
 
             //vytvorenie stlpcov
@@ -241,7 +244,7 @@ namespace GridReport
             if (Report.CurrentRow == null) return;
             for (i = 0; i < Data.Length; i++) Report.CurrentRow.Cells[i].Value = Data[i];
             Report.AutoResizeColumns();
-            tsCount.Text = Convert.ToString(Report.RowCount);
+            tsCount.Text = Convert.ToString(Report.RowCount - 1);
             // Moves on to the next row, or adds a row when the current one is the blank new-row
             // line, so repeated calls fill consecutive rows.
             if (Report.CurrentRow.Index < Report.RowCount - 1) Report.CurrentCell = Report[0, Report.CurrentRow.Index + 1];
@@ -327,9 +330,9 @@ namespace GridReport
         public void ReadData(ref int cols, ref int rows, ref int[,] data)
         {
             rows = Report.RowCount -1;
-            cols = Report.ColumnCount -1;
-            // The array is indexed [column, row]. Both counts drop one, so the blank new-row line
-            // and the last column are left out.
+            cols = Report.ColumnCount;
+            // The array is indexed [column, row]. The row count drops one, so the blank new-row
+            // line is left out.
             data = new int[cols,rows];
             for (int j = 0; j < rows; j++)
                 for (int i = 0; i < cols; i++)
@@ -372,10 +375,15 @@ namespace GridReport
         }
         //---------------------------------------------------
 
-        private void Report_RowHeaderMouseClick(object sender, DataGridViewCellMouseEventArgs e)
+        private void Report_MouseClick(object sender, MouseEventArgs e)
         {
-            // Raised only by clicks on a row header, not by keyboard or cell selection.
-            OnSelectedRowChanged(new RowReady(e.RowIndex));
+            // Raised only by clicks on a row header, not by keyboard or cell selection. Mono's
+            // grid raises no RowHeaderMouseClick and leaves the current row, so the click is hit
+            // tested here and its row made current.
+            DataGridView.HitTestInfo hit = Report.HitTest(e.X, e.Y);
+            if (hit.Type != DataGridViewHitTestType.RowHeader) return;
+            Report.CurrentCell = Report.Rows[hit.RowIndex].Cells[0];
+            OnSelectedRowChanged(new RowReady(hit.RowIndex));
         }
 
         protected virtual void OnSelectedRowChanged(RowReady e)
