@@ -64,6 +64,11 @@ namespace Tests
             cs.ReadModel(0, out vector);
             Assert.Equal(50, vector[3]);
 
+            cs.MoveROI(2, 2);
+            cs.LearnROI(0);                          // the eraser degenerates both neurons
+            cs.MoveROI(30, 2);
+            cs.LearnROI(0);
+            cs.MoveROI(24, 12);
             List<int> distances = new List<int>(), categories = new List<int>(), ids = new List<int>();
             cs.DalneZo.NSR = DalneZo.NSR_KNN;
             cs.RecognizeROI(ref distances, ref categories, ref ids);

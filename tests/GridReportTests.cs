@@ -99,6 +99,11 @@ namespace Tests
             gv.WriteSelectedRow(new[] { "x", "y" });
             Assert.Equal(new[] { "x", "y", "11" }, Row(gv, 1));
             Assert.Equal("2", ((ToolStripTextBox)Ui.Field(gv, "tsCount")).Text);
+            gv.WriteSelectedRow(new[] { "p", "q" });            // on the blank new-row line
+            gv.WriteSelectedRow(new[] { "r", "s" });
+            Assert.Equal(new[] { "p", "q", "" }, Row(gv, 2));
+            Assert.Equal(new[] { "r", "s", "" }, Row(gv, 3));
+            Assert.Equal("4", ((ToolStripTextBox)Ui.Field(gv, "tsCount")).Text);
 
             gv.Clear();
             gv.ReadData(ref cols, ref rows, ref data);

@@ -179,8 +179,8 @@ namespace Tests
 
             Mouse("picSource_MouseMove", MouseButtons.Left, 15, 15);
             Mouse("picSource_MouseUp", MouseButtons.Left, 15, 15);
-            Mouse("picSource_MouseMove", MouseButtons.Left, 0, 0);
-            Mouse("picSource_MouseUp", MouseButtons.Left, 0, 0);
+            Mouse("picSource_MouseMove", MouseButtons.Left, -35, -33);   // past the left and top
+            Mouse("picSource_MouseUp", MouseButtons.Left, -35, -33);
             Assert.Equal(Point.Empty, Get<Rectangle>("ROSltd").Location);
         }
 
@@ -281,6 +281,7 @@ namespace Tests
             using (Image saved = Image.FromFile(png)) Assert.Equal(new Size(200, 160), saved.Size);
 
             Ui.Click(main, "MenuExit");
+            Application.DoEvents();     // takes the quit message that no message loop runs here
             Assert.True(File.Exists(Path.Combine(Dir, "Projects", "Last.csp")));
             Assert.True(File.Exists(Path.Combine(Dir, "Projects", "Last.xml")));
             Assert.False(File.Exists(Path.Combine(Dir, "Temp_spots.png")));

@@ -681,7 +681,7 @@ namespace MelneVia
                     myG.DrawRectangle(myPen, ROSltd);
                 }
 
-                if (comboShowVO.SelectedIndex == 0)
+                if (comboShowVO.SelectedIndex != 1)
                 {
                     str = str + " points";
                 }
@@ -709,7 +709,7 @@ namespace MelneVia
                     myPen.Color = myColors.Palette.Entries[0];
                 }
 
-                if (comboShowVO.SelectedIndex == 0)
+                if (comboShowVO.SelectedIndex != 1)
                 {
                     myG.DrawRectangle(myPen, CS.VObjects[Indx].X, CS.VObjects[Indx].Y, 1, 1);
                 }
@@ -738,8 +738,8 @@ namespace MelneVia
             if (e.Button == MouseButtons.Left)
             {
                 // A left drag moves ROSgr and a right drag resizes it, kept inside the thumbnail.
-                ROSgr.X = e.X;
-                ROSgr.Y = e.Y;
+                ROSgr.X = Math.Max(e.X, 0);
+                ROSgr.Y = Math.Max(e.Y, 0);
 
                 if (ROSgr.Right > picSource.Width)
                 {

@@ -1985,7 +1985,7 @@ namespace OblaTo.Cognisight
                         return;
                     }
                     Distance.Add(dist);
-                    Category.Add(DalneZo.CAT);
+                    Category.Add(DalneZo.CAT & 0x7fff);
                     NeuronID.Add(DalneZo.NID);
                 }
                 while (dist != 0xffff);

@@ -242,13 +242,14 @@ namespace GridReport
 
             if (Data.Length > Report.ColumnCount) return;
             if (Report.CurrentRow == null) return;
-            for (i = 0; i < Data.Length; i++) Report.CurrentRow.Cells[i].Value = Data[i];
+            int row = Report.CurrentRow.Index;
+            // The blank new-row line keeps no values, so a row is added in its place first.
+            if (row == Report.RowCount - 1) Report.Rows.Add();
+            for (i = 0; i < Data.Length; i++) Report.Rows[row].Cells[i].Value = Data[i];
             Report.AutoResizeColumns();
             tsCount.Text = Convert.ToString(Report.RowCount - 1);
-            // Moves on to the next row, or adds a row when the current one is the blank new-row
-            // line, so repeated calls fill consecutive rows.
-            if (Report.CurrentRow.Index < Report.RowCount - 1) Report.CurrentCell = Report[0, Report.CurrentRow.Index + 1];
-            else Report.Rows.Add();
+            // Moves on to the next row, so repeated calls fill consecutive rows.
+            Report.CurrentCell = Report[0, row + 1];
             Report.AutoResizeColumns();
         }
 
