@@ -629,24 +629,31 @@ namespace SeldaTec {
                 // Records are read until the stream ends, each holding context, field, category
                 // and 256 components. A file with more records than available slots would index
                 // past the array.
-                pos = r.PeekChar();
-                if (pos != -1)
+                try
                 {
-                    do
+                    pos = r.PeekChar();
+                    if (pos != -1)
                     {
-                        Neurons[_neuronsCommitted].Context = r.ReadInt32();
-                        Neurons[_neuronsCommitted].AIF = r.ReadInt32();
-                        Neurons[_neuronsCommitted].Category = r.ReadInt32();
-                        for (int j = 0; j < MAXVECLENGTH; j++)
+                        do
                         {
-                            Neurons[_neuronsCommitted].Vector[j] = r.ReadInt32();
+                            Neurons[_neuronsCommitted].Context = r.ReadInt32();
+                            Neurons[_neuronsCommitted].AIF = r.ReadInt32();
+                            Neurons[_neuronsCommitted].Category = r.ReadInt32();
+                            Neurons[_neuronsCommitted].Identifier = _neuronsCommitted + 1;
+                            for (int j = 0; j < MAXVECLENGTH; j++)
+                            {
+                                Neurons[_neuronsCommitted].Vector[j] = r.ReadInt32();
+                            }
+                            pos = r.PeekChar();
+                            _neuronsCommitted++;
                         }
-                        pos = r.PeekChar();
-                        _neuronsCommitted++;
+                        while (pos != -1);
                     }
-                    while (pos != -1);
                 }
-                r.Close();
+                finally
+                {
+                    r.Close();
+                }
             }
             return _neuronsCommitted;
         }
