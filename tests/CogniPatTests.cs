@@ -131,6 +131,17 @@ namespace Tests
             cp.Quantize(3);
             Assert.All(cp.Items, item => Assert.Single(item.Category));
             Assert.Equal(new[] { 1, 1, 2, 2, 3, 3 }, cp.Items.ConvertAll(item => item.Category[0]).ToArray());
+
+            Assert.Equal(new[] { 1, 1, 1, 2, 2 }, Quantized(3, 119, 105, 95, 26, 12));   // one limit gives 2, the next 4
+            Assert.Equal(new[] { 1, 2, 3 }, Quantized(4, 96, 103, 7));                    // fewer items than quanta
+        }
+
+        static int[] Quantized(int quanta, params byte[] values)
+        {
+            CogniPat cp = new CogniPat(Platforms.Simulation);
+            foreach (byte value in values) cp.Items.Add(Pattern(65535, value));
+            Assert.True(System.Threading.Tasks.Task.Run(() => cp.Quantize(quanta)).Wait(20000));
+            return cp.Items.ConvertAll(item => item.Category[0]).ToArray();
         }
     }
 }

@@ -126,6 +126,9 @@ namespace Tests
             cs.ROIFEAT = (int)FET.SpiralBW;
             cs.MoveROI(37, 17);
             cs.ReadFeatVector(out vector);
+            cs.ROIFEAT = (int)FET.CompositeBW;        // one mean per row of 3, then per column
+            cs.ReadFeatVector(out vector);
+            Assert.Equal(new byte[] { 200, 200, 200, 200, 200, 200 }, vector);
             cs.ROIFEAT = (int)FET.SubSampleBW;
             cs.SizeROI_and_Blocks(4, 4, 2, 2);
 

@@ -381,6 +381,10 @@ namespace OblaTo.Cognipat
 				previterationnumber = iterationnumber;
 			}
 			picGraphics.DrawString("Learning Curve", new Font("Arial", (float)8.0), new SolidBrush(Color.White), (float)(picX / 2), (float)(picY - 15));
+			picGraphics.Dispose();
+			pendingBrush.Dispose();
+			commitedPen.Dispose();
+			beginIterationpen.Dispose();
 			Pict.Image = picBitmap;
             
 		}
@@ -947,6 +951,7 @@ namespace OblaTo.Cognipat
             int dist;
             int cat;
 			bool Quantizing = false;
+			bool Raised = false;
 
 
 			//First, Load all patterns
@@ -1058,7 +1063,10 @@ namespace OblaTo.Cognipat
 				}
 
 				//Process
-                if (lastCategory < QuantaNbr)
+				// A lower MaxIf is not tried once MaxIf was raised, since the value below it gave too
+				// many categories, nor below 1, where only equal vectors share one. A field of 65535
+				// covers every distance, so MaxIf is not raised past it.
+                if (lastCategory < QuantaNbr && !Raised && MaxIf > 1)
                 {
                     MaxIf--;
                     // Keeps MinIf below MaxIf as MaxIf falls.
@@ -1068,9 +1076,10 @@ namespace OblaTo.Cognipat
                     }
                     Quantizing = true;
                 }
-                else if (lastCategory > QuantaNbr)
+                else if (lastCategory > QuantaNbr && MaxIf < 65535)
                 {
                     MaxIf++;
+                    Raised = true;
                     Quantizing = true;
                 }
 			}

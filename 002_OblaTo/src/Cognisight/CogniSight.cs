@@ -938,7 +938,7 @@ namespace OblaTo.Cognisight
                     }
                     else if (value == 0x08)  //SEARCH ROS
                     {                       
-                        Simu_RecoROS();
+                        Simu_RecoROS_befOptimization();
                         _csr = 0;   //Reset the Command register
                     }
                  }
@@ -1333,7 +1333,7 @@ namespace OblaTo.Cognisight
             else //curve
             {
                 int lx = 0;
-                int ly = 0;
+                int ly = imageheight - Vector[0] / 3;
                 int cx = 0;
                 int cy = 0;
 
@@ -1346,6 +1346,9 @@ namespace OblaTo.Cognisight
                     ly = cy;
                 }
             }
+            gr.Dispose();
+            sb.Dispose();
+            p.Dispose();
 
             return Image;
         }
@@ -3381,7 +3384,7 @@ namespace OblaTo.Cognisight
         /// <param name="FeatureVector"></param>
         private void Simu_CProfile(out Byte[] FeatureVector)
         {   
-            FeatureVector = new byte[_rwidth * _rheight];
+            FeatureVector = new byte[_rwidth + _rheight];
 
             //Produce the Vertical Profile
             //----------------------------

@@ -848,66 +848,72 @@ namespace OblaTo.Dalnezo
         public void LoadNeurons(string Filename)
         {
             // The stream is opened before the reset, so an empty file leaves the neurons
-            // untouched; the try-free flow leaves the stream open if a later step throws.
+            // untouched; it is closed even if a later step throws.
             FileStream f = new FileStream(Filename, FileMode.Open, FileAccess.Read);
             if (f.Length == 0) { f.Close(); return; }
             BinaryReader b = new BinaryReader(f);
 
-            // Written before FORGET; in simulation the write is ignored.
-            RSR = (int)0x00; // Acknowledge Reset
-
-            byte[] NwByte = new byte[264]; // 1 Network...
-
-            byte[] NSRByte = new byte[512]; // Datas conversion for CMX
-
-            //Clear Current Neurons
-            FORGET = 0x00;
-
-            // Select All Neurons
-            NSR = (int)0x0010;
-
-            // Reset the chain pointer to first selected neuron
-            RESETCHAIN = (int)0x00;
-
-            // Write Neurons to DalneZo
-            do
+            try
             {
-                // Each record is 264 bytes; only byte 1 is used as the context, and byte 0 is
-                // skipped.
-                b.Read(NwByte, 0, 264);
-                this.NCR = NwByte[1];
+                // Written before FORGET; in simulation the write is ignored.
+                RSR = (int)0x00; // Acknowledge Reset
 
-                // Transfert Pattern to DalneZo
-                if (_platform == Platforms.V1KU_board || _platform == Platforms.CBX_board)
+                byte[] NwByte = new byte[264]; // 1 Network...
+
+                byte[] NSRByte = new byte[512]; // Datas conversion for CMX
+
+                //Clear Current Neurons
+                FORGET = 0x00;
+
+                // Select All Neurons
+                NSR = (int)0x0010;
+
+                // Reset the chain pointer to first selected neuron
+                RESETCHAIN = (int)0x00;
+
+                // Write Neurons to DalneZo
+                do
                 {
-                    for (int i = 0; i < MAXCOMP; i++)
-                    {
-                        NSRByte[i * 2] = 0x00;
-                        NSRByte[i * 2 + 1] = NwByte[2 + i];
-                    }
-                    // Sends all 256 components as words with a zero high byte, 512 bytes per
-                    // neuron.
-                    this.Comm.Write_Memory(0x01000001, (uint)512, NSRByte);
-                }
-                else
-                {
-                    for (int i = 0; i < MAXCOMP; i++)
-                    {
-                        this.COMP = NwByte[2 + i];
-                    }
-                }
-                // Values are big-endian; for example, bytes 0x01 and 0x2C give 300.
-                AIF = NwByte[258] * 256 + NwByte[259];
-                MINIF = NwByte[260] * 256 + NwByte[261];
-                // The CAT write comes after the vector and both influence fields for each record.
-                CAT = NwByte[262] * 256 + NwByte[263];
+                    // Each record is 264 bytes; only byte 1 is used as the context, and byte 0 is
+                    // skipped.
+                    b.Read(NwByte, 0, 264);
+                    this.NCR = NwByte[1];
 
-            } while (b.PeekChar() != -1);
+                    // Transfert Pattern to DalneZo
+                    if (_platform == Platforms.V1KU_board || _platform == Platforms.CBX_board)
+                    {
+                        for (int i = 0; i < MAXCOMP; i++)
+                        {
+                            NSRByte[i * 2] = 0x00;
+                            NSRByte[i * 2 + 1] = NwByte[2 + i];
+                        }
+                        // Sends all 256 components as words with a zero high byte, 512 bytes per
+                        // neuron.
+                        this.Comm.Write_Memory(0x01000001, (uint)512, NSRByte);
+                    }
+                    else
+                    {
+                        for (int i = 0; i < MAXCOMP; i++)
+                        {
+                            this.COMP = NwByte[2 + i];
+                        }
+                    }
+                    // Values are big-endian; for example, bytes 0x01 and 0x2C give 300.
+                    AIF = NwByte[258] * 256 + NwByte[259];
+                    MINIF = NwByte[260] * 256 + NwByte[261];
+                    // The CAT write comes after the vector and both influence fields for each record.
+                    CAT = NwByte[262] * 256 + NwByte[263];
 
-            //Back to Global Mode
-            NSR = 0x0000;
-            // NSR is left at 0 here, not restored to the value it had before.
-            b.Close();
+                } while (b.PeekChar() != -1);
+
+                //Back to Global Mode
+                NSR = 0x0000;
+                // NSR is left at 0 here, not restored to the value it had before.
+            }
+            finally
+            {
+                b.Close();
+            }
         }
         /// <summary>
         /// Determine how many categories exist in each context managed by
@@ -1018,59 +1024,65 @@ namespace OblaTo.Dalnezo
             FileStream f = new FileStream(Filename, FileMode.Create, FileAccess.ReadWrite);
             BinaryWriter b = new BinaryWriter(f);
 
-            int NClmn = NCOUNT;
-            byte[] NwByte = new byte[264]; // 1 x Network
-            byte[] NSRByte = new byte[512]; // Datas conversion for CMX
-
-            //Access the selected Neurons
-            NSR = 0x0010;
-            // The chain pointer is reset after the mode is set, so the reading starts at the first
-            // neuron.
-            RESETCHAIN = (int)0x00;
-
-            // Extract Pattern from DalneZo
-            for (int i = 0; i < NClmn; i++)
+            try
             {
-                int Value = NCR;
-                // Byte 0 is always written as zero, and only the low byte of NCR is kept.
-                NwByte[0] = (byte)0x00;
-                NwByte[1] = (byte)(Value & 0xff);
+                int NClmn = NCOUNT;
+                byte[] NwByte = new byte[264]; // 1 x Network
+                byte[] NSRByte = new byte[512]; // Datas conversion for CMX
 
-                if (_platform == Platforms.V1KU_board || _platform == Platforms.CBX_board)
+                //Access the selected Neurons
+                NSR = 0x0010;
+                // The chain pointer is reset after the mode is set, so the reading starts at the first
+                // neuron.
+                RESETCHAIN = (int)0x00;
+
+                // Extract Pattern from DalneZo
+                for (int i = 0; i < NClmn; i++)
                 {
-                    Comm.Read_Memory(0x01000001, 512, out NSRByte);
-                    for (int j = 0; j < MAXCOMP; j++)
+                    int Value = NCR;
+                    // Byte 0 is always written as zero, and only the low byte of NCR is kept.
+                    NwByte[0] = (byte)0x00;
+                    NwByte[1] = (byte)(Value & 0xff);
+
+                    if (_platform == Platforms.V1KU_board || _platform == Platforms.CBX_board)
                     {
-                        NwByte[2 + j] = NSRByte[j * 2 + 1];
+                        Comm.Read_Memory(0x01000001, 512, out NSRByte);
+                        for (int j = 0; j < MAXCOMP; j++)
+                        {
+                            NwByte[2 + j] = NSRByte[j * 2 + 1];
+                        }
                     }
-                }
-                else
-                {
-                    for (int j = 0; j < MAXCOMP; j++)
+                    else
                     {
-                        NwByte[2 + j] = (byte)this.COMP;
+                        for (int j = 0; j < MAXCOMP; j++)
+                        {
+                            NwByte[2 + j] = (byte)this.COMP;
+                        }
                     }
+                    //AIF (ACTIVE INFLUENCE FIELD) 
+                    Value = AIF;
+                    NwByte[258] = (byte)((Value & 0xff00) >> 8);
+                    NwByte[259] = (byte)(Value & 0x00ff);
+                    //MINIF
+                    Value = MINIF;
+                    NwByte[260] = (byte)((Value & 0xff00) >> 8);
+                    NwByte[261] = (byte)(Value & 0x00ff);
+                    //CAT (CATEGORY)
+                    Value = CAT;
+                    // CAT is read last so the chain moves on to the next neuron for the following
+                    // record.
+                    NwByte[262] = (byte)((Value & 0xff00) >> 8);
+                    NwByte[263] = (byte)(Value & 0x00ff);
+                    //Add Network to Binary File
+                    b.Write(NwByte);
                 }
-                //AIF (ACTIVE INFLUENCE FIELD) 
-                Value = AIF;
-                NwByte[258] = (byte)((Value & 0xff00) >> 8);
-                NwByte[259] = (byte)(Value & 0x00ff);
-                //MINIF
-                Value = MINIF;
-                NwByte[260] = (byte)((Value & 0xff00) >> 8);
-                NwByte[261] = (byte)(Value & 0x00ff);
-                //CAT (CATEGORY)
-                Value = CAT;
-                // CAT is read last so the chain moves on to the next neuron for the following
-                // record.
-                NwByte[262] = (byte)((Value & 0xff00) >> 8);
-                NwByte[263] = (byte)(Value & 0x00ff);
-                //Add Network to Binary File
-                b.Write(NwByte);
+                // NSR is set to 0 here, not restored to the value it had before saving.
+                NSR = 0x0000;
             }
-            // NSR is set to 0 here, not restored to the value it had before saving.
-            NSR = 0x0000;
-            b.Close();
+            finally
+            {
+                b.Close();
+            }
         }
         #endregion
         

@@ -285,8 +285,11 @@ namespace OblaTo.Dalnezo {
 			byte[] vec = new byte[256];
 			// Read neurons
 			CM.ReadNeurons(out Cat, out InfField, out MINIF, out Status, out Vec);
-			// Fill the table
+			// Fill the table, and release the vector images of the rows it held
+			Bitmap[] shown = new Bitmap[KnView.Rows.Count];
+			for(int i=0; i<shown.Length; i++) if(!KnView.Rows[i].IsNewRow) shown[i] = KnView.Rows[i].Cells[1].Value as Bitmap;
 			KnView.Rows.Clear();
+			foreach(Bitmap bmp in shown) if(bmp != null) bmp.Dispose();
 			// The row count comes from Cat alone, so the other arrays must hold at least as many
 			// entries.
 			for(int i=0; i<Cat.GetLength(0); i++){
@@ -327,6 +330,7 @@ namespace OblaTo.Dalnezo {
 					Newbmp.SetPixel(i,j,Color.Yellow);
 				}
 			}
+			P.Dispose();
 			return Newbmp;
 		}
 	

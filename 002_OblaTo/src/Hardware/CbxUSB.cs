@@ -48,19 +48,19 @@ namespace OblaTo.Hardware
             // is sent.
             ftStatus = myFtdi.SetBitMode(0xFF, 0x40);
 
-            if (ftStatus != FTDI.FT_STATUS.FT_OK) return 5;
+            if (ftStatus != FTDI.FT_STATUS.FT_OK) { myFtdi.Close(); return 5; }
 
             // The read timeout is 2000 ms and the write timeout is 500 ms. Read and Read_Memory
             // rely on the read timeout to end a short reply.
             ftStatus = myFtdi.SetTimeouts(2000, 500);
 
-            if (ftStatus != FTDI.FT_STATUS.FT_OK) return 7;
+            if (ftStatus != FTDI.FT_STATUS.FT_OK) { myFtdi.Close(); return 7; }
 
             // A 1 ms latency makes small replies, such as the 2-byte register read, come back
             // without waiting for the buffer to fill.
             ftStatus = myFtdi.SetLatency(1);
 
-            if (ftStatus != FTDI.FT_STATUS.FT_OK) return 8;
+            if (ftStatus != FTDI.FT_STATUS.FT_OK) { myFtdi.Close(); return 8; }
 
             return 0;
         }

@@ -118,9 +118,9 @@ namespace OblaTo.Hardware
 				ts = DateTime.Now - dtNow;
 			} while (ts.TotalMilliseconds < 10);
 			
-			// Read can return fewer than 2 bytes without error; any missing byte stays 0 in the
-			// result.
-			serialPort.Read(out_data,0,2);    //read back 16 bits (2 bytes)
+			// Read can return fewer than 2 bytes, so it is called again until both have arrived.
+			for (int got = 0; got < 2; )
+				got += serialPort.Read(out_data,got,2 - got);    //read back 16 bits (2 bytes)
 			
 			// Reply is big-endian: bytes 0x12 0x34 give 0x1234.
 			return (int)((out_data[0]<<8) + out_data[1]);
@@ -201,9 +201,10 @@ namespace OblaTo.Hardware
 				ts = DateTime.Now - dtNow;
 			} while (ts.TotalMilliseconds < 10);
 			
-			// A single Read may return fewer bytes than asked at this speed; unfilled bytes remain
-			// 0 and the count is not checked.
-			serialPort.Read(out_data,0,Length_inBytes);    //read back n number of bytes
+			// A single Read may return fewer bytes than asked at this speed, so it is called again
+			// until all have arrived.
+			for (int got = 0; got < Length_inBytes; )
+				got += serialPort.Read(out_data,got,Length_inBytes - got);    //read back n number of bytes
 			
 			Data = out_data;
 		}

@@ -109,10 +109,10 @@ namespace OblaTo.Hardware
        private bool InternalDisconnect(int deviceNumber)
        {
            bool returnValue = false;
-           // Disposes the handle but leaves _activeDev pointing at it, so a later Read or Write
-           // still targets that device.
+           // Disposes the handle, and a later Read or Write no longer targets that device.
            if (_v1kuUsbDevices.Count > deviceNumber)
            {
+               if (_activeDev == _v1kuUsbDevices[deviceNumber].CyUSBDevice) _activeDev = null;
                _v1kuUsbDevices[deviceNumber].CyUSBDevice.Dispose();
                _v1kuUsbDevices[deviceNumber].IsConnected = false;
                returnValue = true;

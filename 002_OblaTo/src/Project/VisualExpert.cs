@@ -227,9 +227,9 @@ namespace OblaTo.Project
         {
             try
             {
-                // GetDirectoryName returns an empty string for a bare file name, and
-                // CreateDirectory throws on that, so fileName needs a directory part.
-                Directory.CreateDirectory(Path.GetDirectoryName(fileName));
+                // The full path gives a bare file name the current directory, so GetDirectoryName
+                // never returns the empty string that CreateDirectory throws on.
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
                 // Deleting first means a failed write leaves no file behind rather than the old
                 // contents. File.Delete does nothing when the file is absent.
                 File.Delete(fileName);

@@ -441,10 +441,9 @@ namespace OblaTo.Utilities
             else
             {
                 int prevX, prevY, newX, newY;
-                // The line starts at (0,0), the top-left corner, so the first segment runs from
-                // there to the first point.
+                // The line starts at the first point, so the first segment is that point alone.
                 prevX = 0;
-                prevY = 0;
+                prevY = h - Vector[0] / 3;
                 newX = 0;
                 newY = 0;
 
@@ -537,9 +536,9 @@ namespace OblaTo.Utilities
             else
             {
                 int prevX, prevY, newX, newY;
-                // As in VectorToBitmap, the curve starts at the top-left corner.
+                // As in VectorToBitmap, the curve starts at the first point.
                 prevX = 0;
-                prevY = 0;
+                prevY = h - (int)(Vector[0] * sy);
                 newX = 0;
                 newY = 0;
 
