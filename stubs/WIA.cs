@@ -19,13 +19,13 @@ namespace WIA
 
     public class CommonDialog
     {
-        /// <summary>Returns the scanner, or null when none is attached.</summary>
+        /// <summary>Returns the scanner, and throws when none is attached, as the library does.</summary>
         public Device ShowSelectDevice(WiaDeviceType DeviceType, bool AlwaysSelectDevice, bool CancelError)
         {
             string page = Environment.GetEnvironmentVariable("WIA_SCANNER_IMAGE");
             if (DeviceType != WiaDeviceType.ScannerDeviceType || string.IsNullOrEmpty(page) || !File.Exists(page))
             {
-                return null;
+                throw new System.Runtime.InteropServices.COMException("No device available", unchecked((int)0x80210015));
             }
             return new Device(new Item(page));
         }

@@ -127,6 +127,8 @@ namespace Tests
 
             Ui.Click(main, "btCount");
             Assert.Equal(new[] { "spots.png", "2", "2" }, ReportRow(0));
+            Get<ToolStripTextBox>("txRadius").Text = "";                   // cleared to type a new radius
+            Assert.Equal(5, Get<VisualExpert>("Expert").FeatureParameters[3]);
             Assert.Equal(2, CS.VObjects.Count);
             Assert.True(File.Exists(Path.Combine(Dir, "Temp_spots.png")));
 

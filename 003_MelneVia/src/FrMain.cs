@@ -187,7 +187,9 @@ namespace MelneVia
 
         private void txRadius_TextChanged(object sender, EventArgs e)
         {            
-            Expert.FeatureParameters[3] = Convert.ToInt16(txRadius.Text);
+            // While the box is cleared or holds no number, the last radius stays.
+            short radius;
+            if (Int16.TryParse(txRadius.Text, out radius)) Expert.FeatureParameters[3] = radius;
         }
         #endregion        
 
@@ -825,7 +827,9 @@ namespace MelneVia
                 ROIgr.Y = _image.Height - ROIgr.Height;
             }
 
+            Image shownROI = pictROI.Image;
             pictROI.Image = ZoomROI((Bitmap)_image, ROIgr.X, ROIgr.Y, Expert.Width, Expert.Height, 3);
+            if (shownROI != null) shownROI.Dispose();
             CS.ROILEFT = ROIgr.X;
             CS.ROITOP = ROIgr.Y;
 
@@ -1185,9 +1189,16 @@ namespace MelneVia
         private void DetectScanner()
         {
             WIA.CommonDialog dialog = new WIA.CommonDialog();
-            // ShowSelectDevice returns null when no scanner is chosen, and then scanning stays
-            // disabled.
-            scanner = dialog.ShowSelectDevice(WiaDeviceType.ScannerDeviceType, true, false);
+            // ShowSelectDevice returns null when no scanner is chosen and throws when none is
+            // installed; either way scanning stays disabled.
+            try
+            {
+                scanner = dialog.ShowSelectDevice(WiaDeviceType.ScannerDeviceType, true, false);
+            }
+            catch (System.Runtime.InteropServices.COMException)
+            {
+                scanner = null;
+            }
             
             if (scanner == null)
             {

@@ -30,7 +30,11 @@ namespace MelneVia
         public void UpdatePanel() {
             w = _cognisight.ROIWIDTH; h = _cognisight.ROIHEIGHT;
             hb = w / _cognisight.BWIDTH; vb = h / _cognisight.BHEIGHT;
+            // The model images of the rows it held are released once the table is cleared.
+            Bitmap[] shown = new Bitmap[KnView.Rows.Count];
+            for (int i = 0; i < shown.Length; i++) if (!KnView.Rows[i].IsNewRow) shown[i] = KnView.Rows[i].Cells["Model"].Value as Bitmap;
             KnView.Rows.Clear(); int rowc = 0;
+            foreach (Bitmap bmp in shown) if (bmp != null) bmp.Dispose();
 
             ncount = _cognisight.DalneZo.NCOUNT;
             Byte[] cxt = new Byte[ncount];
@@ -64,8 +68,12 @@ namespace MelneVia
 
         private void frImageKn_FormClosing(object sender, FormClosingEventArgs e)
         {
-            e.Cancel = true;
-            this.Hide();
+            // Only the user's close hides the window; an exit or shutdown closes it.
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                this.Hide();
+            }
         }
     }
 }
