@@ -132,26 +132,31 @@ namespace GridReport
             sw = new StreamWriter(saveFD.FileName);
             sw.AutoFlush = true;
 
-            //header
-            for (i = 0; i < Report.ColumnCount - 1; i++)
+            try
             {
-                sw.Write(Report.Columns[i].HeaderText + Sep);
-            }
-            // After the loop i is the last column index, so the last field ends the line with no
-            // separator after it.
-            sw.WriteLine((Report.Columns[i].HeaderText));
-            
-            //lines
-            for (j = 0; j < Report.RowCount - 1; j++)
-            {
+                //header
                 for (i = 0; i < Report.ColumnCount - 1; i++)
                 {
-                    sw.Write(Convert.ToString(Report.Rows[j].Cells[i].Value) + Sep);
+                    sw.Write(Report.Columns[i].HeaderText + Sep);
                 }
-                sw.WriteLine(Convert.ToString(Report.Rows[j].Cells[i].Value));
+                // After the loop i is the last column index, so the last field ends the line with
+                // no separator after it. A grid with no columns writes an empty file.
+                if (i < Report.ColumnCount) sw.WriteLine((Report.Columns[i].HeaderText));
+                
+                //lines
+                for (j = 0; j < Report.RowCount - 1; j++)
+                {
+                    for (i = 0; i < Report.ColumnCount - 1; i++)
+                    {
+                        sw.Write(Convert.ToString(Report.Rows[j].Cells[i].Value) + Sep);
+                    }
+                    sw.WriteLine(Convert.ToString(Report.Rows[j].Cells[i].Value));
+                }
             }
-            
-            sw.Close();
+            finally
+            {
+                sw.Close();
+            }
         }
 
         private void tsLoad_Click(object sender, EventArgs e)
@@ -172,6 +177,8 @@ namespace GridReport
 
             //get file ext
             f = new FileInfo(openFD.FileName);
+            // An empty file has no header line, and the grid is left as it is.
+            if (f.Length == 0) return;
             // Same separator rule as saving.
             if (f.Extension == ".csv") Sep = ','; else Sep = ' ';
 
@@ -182,23 +189,28 @@ namespace GridReport
 
             //vytvorenie stlpcov
             sr = new StreamReader(openFD.FileName);
-            // The first line becomes the column headers, one column per field, and replaces all
-            // existing columns.
-            arr = sr.ReadLine().Split(Sep);
-            for (i = 0; i < arr.Length; i++) Report.Columns.Add("col" + Convert.ToString(i), arr[i]);
-
-            //nacitanie riadkov
-            while (sr.Peek() != -1)
+            try
             {
-                s = sr.ReadLine();
-                arr = s.Split(Sep);
-                Report.Rows.Add(arr);
+                // The first line becomes the column headers, one column per field, and replaces
+                // all existing columns.
+                arr = sr.ReadLine().Split(Sep);
+                for (i = 0; i < arr.Length; i++) Report.Columns.Add("col" + Convert.ToString(i), arr[i]);
+
+                //nacitanie riadkov
+                while (sr.Peek() != -1)
+                {
+                    s = sr.ReadLine();
+                    arr = s.Split(Sep);
+                    Report.Rows.Add(arr);
+                }
+
+                // RowCount - 1 leaves out the blank new-row line.
+                tsCount.Text = Convert.ToString(Report.RowCount - 1);
             }
-
-            // RowCount - 1 leaves out the blank new-row line.
-            tsCount.Text = Convert.ToString(Report.RowCount - 1);
-
-            sr.Close();
+            finally
+            {
+                sr.Close();
+            }
 
             Report.AutoResizeColumns();
 
@@ -263,7 +275,9 @@ namespace GridReport
             }
             Report.Rows.Add(Data);
             Report.AutoResizeColumns();
-            Report.CurrentCell = Report.Rows[Report.RowCount - 1].Cells[0];
+            // The row just added sits above the blank new-row line.
+            Report.CurrentCell = Report.Rows[Report.RowCount - 2].Cells[0];
+            tsCount.Text = Convert.ToString(Report.RowCount - 1);
         }
 
         public void AddRow(string[] Data, bool OverwriteDuplicate)
