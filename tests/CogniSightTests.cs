@@ -221,6 +221,11 @@ namespace Tests
             Assert.Equal(50, other.VObjects.Count);
             Assert.Equal(cs.VObjects[35].X, other.VObjects[35].X);
             Assert.Equal(cs.VObjects[35].Category, other.VObjects[35].Category);
+
+            byte[] cut = new byte[20];                 // a project file cut inside its settings
+            System.Array.Copy(File.ReadAllBytes(dir + ".csp"), cut, cut.Length);
+            File.WriteAllBytes(dir + "-cut.csp", cut);
+            Assert.True(System.Threading.Tasks.Task.Run(() => other.LoadProject(dir + "-cut.csp")).Wait(10000));
         }
 
         [Fact]

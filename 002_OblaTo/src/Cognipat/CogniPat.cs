@@ -334,10 +334,10 @@ namespace OblaTo.Cognipat
 			//-- Create the grahic container
 			picX = (int)Pict.Width;
 			picY = (int)Pict.Height;
-			picBitmap = new Bitmap(picX, picY);
-			if (Pict.Image != null)
+			picBitmap = (Bitmap)Pict.Image;
+			if (picBitmap == null)
 			{
-				picBitmap = (Bitmap)Pict.Image;
+				picBitmap = new Bitmap(picX, picY);
 			}
 			picGraphics = Graphics.FromImage(picBitmap);
 
@@ -375,12 +375,16 @@ namespace OblaTo.Cognipat
 				if (iterationnumber != previterationnumber)
 				{
 					picGraphics.DrawLine(beginIterationpen, curX, 0, curX, picY);
-					picGraphics.DrawString("iter" + iterationnumber.ToString(), new Font("Arial", (float)8.0), new SolidBrush(Color.Gray), (float)(curX + 1), (float)1.0);
+					using (Font font = new Font("Arial", (float)8.0))
+					using (SolidBrush gray = new SolidBrush(Color.Gray))
+						picGraphics.DrawString("iter" + iterationnumber.ToString(), font, gray, (float)(curX + 1), (float)1.0);
 					 
 				}
 				previterationnumber = iterationnumber;
 			}
-			picGraphics.DrawString("Learning Curve", new Font("Arial", (float)8.0), new SolidBrush(Color.White), (float)(picX / 2), (float)(picY - 15));
+			using (Font font = new Font("Arial", (float)8.0))
+			using (SolidBrush white = new SolidBrush(Color.White))
+				picGraphics.DrawString("Learning Curve", font, white, (float)(picX / 2), (float)(picY - 15));
 			picGraphics.Dispose();
 			pendingBrush.Dispose();
 			commitedPen.Dispose();

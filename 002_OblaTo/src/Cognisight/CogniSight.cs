@@ -2823,63 +2823,70 @@ namespace OblaTo.Cognisight
             //Empty CM1K can be considered not initialized. A virgin CM1K will returns "0" to every settings during the download.
             FileStream FS = new FileStream(Filename, FileMode.Open, FileAccess.Read);
             BinaryReader R = new BinaryReader(FS);
-            Byte[] Settings = new Byte[4];
-            int i;
-            // Settings are 4-byte records: module, register, then a big-endian 16-bit value. A
-            // record whose module byte is 0xff or 0x00 ends the settings section, and the neuron
-            // records follow it.
-            do
+            try
             {
-                i = R.Read(Settings, 0, 4);
-                // The end marker record is itself passed through. WriteSettings ignores module
-                // 0xff. A 0x00 module only reaches the V1KU write at the end of WriteSettings.
-                WriteSettings(Settings[0], Settings[1], Settings[2] * 0x100 + Settings[3]);
-            }
-            while ((Settings[0] != 0xff) && (Settings[0] != 0x00));
-            if (R.PeekChar() != -1)
-            {
-                // Each neuron record is 264 bytes: a zero byte, the context byte, 256 components,
-                // then AIF, MINIF and CAT as big-endian 16-bit values.
-                byte[] neuron = new byte[264];
-                byte[] Tmp = new byte[512]; //for V1ku special format
-                DalneZo.FORGET = 0;
-                // The chain is reset and the counter is cleared so neurons are written in file
-                // order. Writing CAT last commits each neuron.
-                DalneZo.NSR = DalneZo.NSR_RST_INF_CNT;
-                DalneZo.RESETCHAIN = 0;
+                Byte[] Settings = new Byte[4];
+                int i;
+                // Settings are 4-byte records: module, register, then a big-endian 16-bit value. A
+                // record whose module byte is 0xff or 0x00 ends the settings section, and the neuron
+                // records follow it.
                 do
                 {
-                    i = R.Read(neuron, 0, 264);
-                    DalneZo.NCR = neuron[1];
-                    if (_platform == Platforms.Simulation )
-                    {
-                        for (int j = 0; j < MAXCOMP; j++)
-                        {
-                            DalneZo.COMP = neuron[2 + j];
-                        }
-                    }
-                    else //V1ku
-                    {
-                        // On the board each component is written as a 16-bit word with a zero high
-                        // byte, matching the layout read back in SaveProject.
-                        for (int j = 0; j < MAXCOMP; j++)
-                        {
-                            Tmp[j * 2] = 0x00;
-                            Tmp[j * 2 + 1] = neuron[2 + j];
-                        }
-                        Comm.Write_Memory(0x01000001, 512, Tmp);
-                    }
-                    DalneZo.AIF = neuron[258] * 0x100 + neuron[259];
-                    DalneZo.MINIF = neuron[260] * 0x100 + neuron[261];
-                    // CAT is assigned after the components and influence fields because that
-                    // assignment completes the neuron. Moving it earlier would commit incomplete
-                    // data.
-                    DalneZo.CAT = neuron[262] * 0x100 + neuron[263];
+                    i = R.Read(Settings, 0, 4);
+                    // The end marker record is itself passed through. WriteSettings ignores
+                    // module 0xff. A 0x00 module only reaches the V1KU write at the end of
+                    // WriteSettings. A file that ends before the marker ends the settings too.
+                    WriteSettings(Settings[0], Settings[1], Settings[2] * 0x100 + Settings[3]);
                 }
-                while (R.PeekChar() != -1);
-                DalneZo.NSR = 0;
+                while ((i == 4) && (Settings[0] != 0xff) && (Settings[0] != 0x00));
+                if (R.PeekChar() != -1)
+                {
+                    // Each neuron record is 264 bytes: a zero byte, the context byte, 256 components,
+                    // then AIF, MINIF and CAT as big-endian 16-bit values.
+                    byte[] neuron = new byte[264];
+                    byte[] Tmp = new byte[512]; //for V1ku special format
+                    DalneZo.FORGET = 0;
+                    // The chain is reset and the counter is cleared so neurons are written in file
+                    // order. Writing CAT last commits each neuron.
+                    DalneZo.NSR = DalneZo.NSR_RST_INF_CNT;
+                    DalneZo.RESETCHAIN = 0;
+                    do
+                    {
+                        i = R.Read(neuron, 0, 264);
+                        DalneZo.NCR = neuron[1];
+                        if (_platform == Platforms.Simulation )
+                        {
+                            for (int j = 0; j < MAXCOMP; j++)
+                            {
+                                DalneZo.COMP = neuron[2 + j];
+                            }
+                        }
+                        else //V1ku
+                        {
+                            // On the board each component is written as a 16-bit word with a zero high
+                            // byte, matching the layout read back in SaveProject.
+                            for (int j = 0; j < MAXCOMP; j++)
+                            {
+                                Tmp[j * 2] = 0x00;
+                                Tmp[j * 2 + 1] = neuron[2 + j];
+                            }
+                            Comm.Write_Memory(0x01000001, 512, Tmp);
+                        }
+                        DalneZo.AIF = neuron[258] * 0x100 + neuron[259];
+                        DalneZo.MINIF = neuron[260] * 0x100 + neuron[261];
+                        // CAT is assigned after the components and influence fields because that
+                        // assignment completes the neuron. Moving it earlier would commit incomplete
+                        // data.
+                        DalneZo.CAT = neuron[262] * 0x100 + neuron[263];
+                    }
+                    while (R.PeekChar() != -1);
+                    DalneZo.NSR = 0;
+                }
             }
-            R.Close();           
+            finally
+            {
+                R.Close();
+            }
         }
 
         public void SaveProject(string Filename)

@@ -146,23 +146,29 @@ namespace OblaTo.Utilities
                 int code = 0;
                 string[] lut;
 
-                // The loop index and code always match, so each line i fills palette entry i.
-                for (int i = 0; i < 256; i++)
+                try
                 {
-                    lut = _fileStream.ReadLine().Split(',');
-                    int a;
-                    int b;
-                    int c;
+                    // The loop index and code always match, so each line i fills palette entry i.
+                    for (int i = 0; i < 256; i++)
+                    {
+                        lut = _fileStream.ReadLine().Split(',');
+                        int a;
+                        int b;
+                        int c;
 
-                    a = Convert.ToInt16(lut[0]);
-                    b = Convert.ToInt16(lut[1]);
-                    c = Convert.ToInt16(lut[2]);
+                        a = Convert.ToInt16(lut[0]);
+                        b = Convert.ToInt16(lut[1]);
+                        c = Convert.ToInt16(lut[2]);
 
-                    _palette.Entries[code] = Color.FromArgb(255, a, b, c);
+                        _palette.Entries[code] = Color.FromArgb(255, a, b, c);
 
-                    code++;
+                        code++;
+                    }
                 }
-                _fileStream.Close();
+                finally
+                {
+                    _fileStream.Close();
+                }
             }
             else
             {
@@ -458,6 +464,9 @@ namespace OblaTo.Utilities
                     prevY = newY;
                 }
             }
+            Graph.Dispose();
+            Br.Dispose();
+            P.Dispose();
             return TmpImage;
         }
         
@@ -484,9 +493,9 @@ namespace OblaTo.Utilities
             int w = Pict.Width;
             int h = Pict.Height;
 
-            Bitmap TmpImage = new Bitmap(w, h);
-            if (Pict.Image != null)
-                TmpImage = (Bitmap)Pict.Image;
+            Bitmap TmpImage = (Bitmap)Pict.Image;
+            if (TmpImage == null)
+                TmpImage = new Bitmap(w, h);
 
             Graphics Graph = Graphics.FromImage(TmpImage);
 
@@ -500,7 +509,10 @@ namespace OblaTo.Utilities
             // An all-zero or all-negative vector would divide by zero when scaling, so nothing is
             // drawn.
             if (max == 0)
+            {
+                Graph.Dispose();
                 return;
+            }
 
             // For example, a width of 256 and 64 values gives sx = 4, so each bar is 4 pixels
             // wide.
@@ -529,7 +541,9 @@ namespace OblaTo.Utilities
                     // fits.
                     if (sx > 5)
                     {
-                        Graph.DrawString(Vector[i].ToString(), new Font("Arial", 6), new SolidBrush(System.Drawing.Color.Black), x + 1, y + 1);
+                        using (Font font = new Font("Arial", 6))
+                        using (SolidBrush black = new SolidBrush(System.Drawing.Color.Black))
+                            Graph.DrawString(Vector[i].ToString(), font, black, x + 1, y + 1);
                     }
                 }
             }
@@ -553,6 +567,9 @@ namespace OblaTo.Utilities
                     prevY = newY;
                 }
             }
+            Graph.Dispose();
+            Br.Dispose();
+            P.Dispose();
             Pict.Image = TmpImage;
         }
 
