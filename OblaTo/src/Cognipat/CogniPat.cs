@@ -164,7 +164,7 @@ namespace OblaTo.Cognipat
 			// Knowledge is cleared first, so the neurons end up holding exactly the labelled
 			// items, in list order.
 			DalneZo.FORGET = 0;
-			DalneZo.NSR = 16;
+			DalneZo.NSR = DalneZo.NSR_RST_INF_CNT;
 			DalneZo.RESETCHAIN = 0;
 			// Each labelled vector is written with its context and then its category, with NSR set
 			// to 16 throughout. NSR goes back to 0 at the end.
@@ -272,7 +272,7 @@ namespace OblaTo.Cognipat
 
 							//-- read the AIF of this neuron and log it 
 
-							DalneZo.NSR = 16;
+							DalneZo.NSR = DalneZo.NSR_RST_INF_CNT;
 							DalneZo.RESETCHAIN = 0;
 							// After RESETCHAIN, CAT is read NCOUNT_NEW-1 times and the values are
 							// discarded. AIF is read straight after, so this count and order must
@@ -404,7 +404,7 @@ namespace OblaTo.Cognipat
 
 			if (UseKNN)
 			{
-			    DalneZo.NSR = 32;
+			    DalneZo.NSR = DalneZo.NSR_KNN;
 			}
 
 			foreach (PATTERN i in Items)
@@ -423,13 +423,13 @@ namespace OblaTo.Cognipat
 				// Unknown.
 				switch ((NSR & 31))
 				{
-					case 4:
+					case DalneZo.NSR_UNCERTAIN:
 						i.RecoStatus = (int)STATUS.UNC;
 						break;
-					case 8:
+					case DalneZo.NSR_IDENTIFIED:
 						i.RecoStatus = (int)STATUS.ID;
 						break;
-					case 0:
+					case DalneZo.NSR_UNKNOWN:
 						i.RecoStatus = (int)STATUS.UNK;
 						break;
 				}
@@ -538,7 +538,7 @@ namespace OblaTo.Cognipat
 			}
 			int s = DalneZo.NSR;
 
-			DalneZo.NSR = 16;
+			DalneZo.NSR = DalneZo.NSR_RST_INF_CNT;
 			// After RESETCHAIN, CAT is read until it returns 0, so that categories held by neurons
 			// widen the arrays too. The previous NSR is restored afterwards.
 			DalneZo.RESETCHAIN = 0;
@@ -962,7 +962,7 @@ namespace OblaTo.Cognipat
 			DalneZo.FORGET = 0;
 			// Every item is first learned as category 1, with NSR set to 16, so that distances
 			// between items can be measured.
-			DalneZo.NSR = 16;
+			DalneZo.NSR = DalneZo.NSR_RST_INF_CNT;
             foreach (PATTERN i in Items)
             {
                 DalneZo.NCR = i.Context;
@@ -973,7 +973,7 @@ namespace OblaTo.Cognipat
 			//Search upper and lower limit for distances
             int MaxIf = 0;
             int MinIf = 65535;
-            DalneZo.NSR = 32;
+            DalneZo.NSR = DalneZo.NSR_KNN;
             foreach (PATTERN i in Items)
             {
                 DalneZo.GCR = i.Context;

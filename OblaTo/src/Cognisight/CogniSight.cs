@@ -7,6 +7,7 @@ using System.Xml;
 using System.Windows.Forms;
 using OblaTo.Dalnezo;
 using OblaTo.Hardware;
+using OblaTo.Registers;
 using OblaTo.Utilities;
 using System.Reflection;
 
@@ -234,8 +235,8 @@ namespace OblaTo.Cognisight
                 if (_platform == Platforms.V1KU_board)
                 {
                     Comm.Write_Memory(0x05000000, _imageBuffer.Length, _imageBuffer);   
-                    Comm.Write(6, 0x71, _fwidth);
-                    Comm.Write(6, 0x72, _fheight);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_FWIDTH, _fwidth);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_FHEIGHT, _fheight);
                 }
                 else if (_platform == Platforms.CBX_board)
                 {
@@ -264,11 +265,11 @@ namespace OblaTo.Cognisight
                     // used.
                     if (RSR == 0x100)
                     {
-                        return Comm.Read(1, 0x11);
+                        return Comm.Read(Constants.MOD_CM, Constants.CM_LEFT);
                     }
                     else
                     {
-                        return Comm.Read(6, 0x61);
+                        return Comm.Read(Constants.MOD_CS, Constants.CS_RLEFT);
                     }                    
                 }   
             }
@@ -287,11 +288,11 @@ namespace OblaTo.Cognisight
                 {
                     if (RSR == 0x100)
                     {
-                        Comm.Write(1, 0x11, _rleft);
+                        Comm.Write(Constants.MOD_CM, Constants.CM_LEFT, _rleft);
                     }
                     else
                     {
-                        Comm.Write(6, 0x61, _rleft);
+                        Comm.Write(Constants.MOD_CS, Constants.CS_RLEFT, _rleft);
                     }
                 }                
             }
@@ -315,11 +316,11 @@ namespace OblaTo.Cognisight
                 {
                     if (RSR == 0x100)
                     {
-                        return Comm.Read(1, 0x12);
+                        return Comm.Read(Constants.MOD_CM, Constants.CM_TOP);
                     }
                     else
                     {
-                        return Comm.Read(6, 0x62);
+                        return Comm.Read(Constants.MOD_CS, Constants.CS_RTOP);
                     }   
                 }
             }
@@ -336,11 +337,11 @@ namespace OblaTo.Cognisight
                 {
                     if (RSR == 0x100)
                     {
-                        Comm.Write(1, 0x12, _rtop);
+                        Comm.Write(Constants.MOD_CM, Constants.CM_TOP, _rtop);
                     }
                     else
                     {
-                         Comm.Write(6, 0x62, _rtop);
+                         Comm.Write(Constants.MOD_CS, Constants.CS_RTOP, _rtop);
                     }
                 }
                 
@@ -360,7 +361,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(1, 0x13);
+                    return Comm.Read(Constants.MOD_CM, Constants.CM_NWIDTH);
                 }                
             }
             set
@@ -378,7 +379,7 @@ namespace OblaTo.Cognisight
                 }
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(1, 0x13, _rwidth);
+                    Comm.Write(Constants.MOD_CM, Constants.CM_NWIDTH, _rwidth);
                 }
                 if (_rwidth >= _bwidth)
                 {
@@ -400,7 +401,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(1, 0x14);
+                    return Comm.Read(Constants.MOD_CM, Constants.CM_NHEIGHT);
                 }                
             }
             set
@@ -417,7 +418,7 @@ namespace OblaTo.Cognisight
                 }
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(1, 0x14, _rheight);
+                    Comm.Write(Constants.MOD_CM, Constants.CM_NHEIGHT, _rheight);
                 }
                 if (_rheight >= _bheight)
                 {
@@ -477,8 +478,8 @@ namespace OblaTo.Cognisight
                     if (_platform == Platforms.V1KU_board)
                     {
                         Comm.Write_Memory(0x05000000, _imageBuffer.Length, _imageBuffer);
-                        Comm.Write(6, 0x71, _fwidth);
-                        Comm.Write(6, 0x72, _fheight);
+                        Comm.Write(Constants.MOD_CS, Constants.CS_FWIDTH, _fwidth);
+                        Comm.Write(Constants.MOD_CS, Constants.CS_FHEIGHT, _fheight);
                     }                  
                 }
                 _rfeat = (FET)value;       
@@ -497,7 +498,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(1, 0x15);
+                    return Comm.Read(Constants.MOD_CM, Constants.CM_BWIDTH);
                 }
             }
             set
@@ -505,7 +506,7 @@ namespace OblaTo.Cognisight
                 _bwidth = value;
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(1, 0x15, _bwidth);
+                    Comm.Write(Constants.MOD_CM, Constants.CM_BWIDTH, _bwidth);
                 }                
                 if (_rwidth >= _bwidth)
                 {
@@ -526,7 +527,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(1, 0x16);
+                    return Comm.Read(Constants.MOD_CM, Constants.CM_BHEIGHT);
                 }
             }
             set
@@ -534,7 +535,7 @@ namespace OblaTo.Cognisight
                 _bheight = value;
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(1, 0x16, _bheight);
+                    Comm.Write(Constants.MOD_CM, Constants.CM_BHEIGHT, _bheight);
                 }
                 if (_rheight >= _bheight)
                 {
@@ -559,11 +560,11 @@ namespace OblaTo.Cognisight
                 {
                     if (RSR == 0x100)
                     {
-                        return Comm.Read(1, 0x1D);
+                        return Comm.Read(Constants.MOD_CM, Constants.CM_RTDIST);
                     }
                     else
                     {
-                        return Comm.Read(6, 0x63);
+                        return Comm.Read(Constants.MOD_CS, Constants.CS_RECODIST);
                     }   
                 }
             }
@@ -584,11 +585,11 @@ namespace OblaTo.Cognisight
                 {
                     if (RSR == 0x100)
                     {
-                        return Comm.Read(1, 0x1E);
+                        return Comm.Read(Constants.MOD_CM, Constants.CM_RTCAT);
                     }
                     else
                     {
-                        return Comm.Read(6, 0x64);
+                        return Comm.Read(Constants.MOD_CS, Constants.CS_RECOCAT);
                     }   
                 }
             }
@@ -614,7 +615,7 @@ namespace OblaTo.Cognisight
                 _vb = _rheight / _bheight;
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(1, 0x1F, value);
+                    Comm.Write(Constants.MOD_CM, Constants.CM_ROIINIT, value);
                 }
             }
         }
@@ -632,7 +633,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x65);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_CATL);
                 }
             }
             set
@@ -643,7 +644,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    Comm.Write(6, 0x65, value);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_CATL, value);
                 }
             }
         }
@@ -661,7 +662,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x66);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_ALEFT);
                 }
             }
             set
@@ -675,7 +676,7 @@ namespace OblaTo.Cognisight
                 }
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(6, 0x66, value);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_ALEFT, value);
                 }
             }
         }
@@ -693,7 +694,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x67);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_ATOP);
                 }
             }
             set
@@ -707,7 +708,7 @@ namespace OblaTo.Cognisight
                 }
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(6, 0x67, value);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_ATOP, value);
                 }
             }
         }
@@ -725,7 +726,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x68);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_AWIDTH);
                 }
             }
             set
@@ -733,7 +734,7 @@ namespace OblaTo.Cognisight
                 _awidth = value;
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(6, 0x68, value);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_AWIDTH, value);
                 }
             }
         }
@@ -751,7 +752,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x69);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_AHEIGHT);
                 }
             }
             set
@@ -759,7 +760,7 @@ namespace OblaTo.Cognisight
                 _aheight = value;
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(6, 0x69, value);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_AHEIGHT, value);
                 }
             }
         }
@@ -784,8 +785,8 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    Comm.Write(6, 0x6F, 0x00);
-                    Comm.Write(6, 0x75, 0x00);                  
+                    Comm.Write(Constants.MOD_CS, Constants.CS_INIT, 0x00);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_RSR, 0x00);                  
                 }
             }
         }
@@ -802,7 +803,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x73);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_STEPX);
                 }
             }
             set
@@ -818,7 +819,7 @@ namespace OblaTo.Cognisight
                 }
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(6, 0x73, value);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_STEPX, value);
                 }
             }
         }
@@ -835,7 +836,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x74);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_STEPY);
                 }
             }
             set
@@ -849,7 +850,7 @@ namespace OblaTo.Cognisight
                 }
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(6, 0x74, value);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_STEPY, value);
                 }
             }
         }
@@ -866,7 +867,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x75);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_RSR);
                 }
             }
             set
@@ -874,7 +875,7 @@ namespace OblaTo.Cognisight
                 _rsr = value;
                 if (_platform == Platforms.V1KU_board)
                 {
-                    Comm.Write(6, 0x75, value);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_RSR, value);
                 }
             }
         }
@@ -893,7 +894,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x60);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_CSR);
                 }
             }
             set
@@ -908,7 +909,7 @@ namespace OblaTo.Cognisight
                     byte[] vector = new byte[MAXCOMP];
                     // The simulation emulates three commands: 2 recognize, 4 learn, 8 search.
                     // Other values are ignored, and CSR is reset to 0 after each one.
-                    if (value == 0x02) //RECOGNIZE ROI
+                    if (value == DalneZo.REG_CSR_RECOGNIZE) //RECOGNIZE ROI
                     {
                         Simu_GetFeat(out vector);
                         DalneZo.BroadcastVector(vector);
@@ -921,7 +922,7 @@ namespace OblaTo.Cognisight
                         }
                         _csr = 0;   //Reset the Command register
                     }
-                    else if (value == 0x04) //LEARN ROI
+                    else if (value == ControlRegisters.LEARN) //LEARN ROI
                     {                       
                         Simu_GetFeat(out vector);
                         DalneZo.BroadcastVector(vector);
@@ -936,7 +937,7 @@ namespace OblaTo.Cognisight
                         DalneZo.CAT = _catl;
                         _csr = 0;   //Reset the Command register
                     }
-                    else if (value == 0x08)  //SEARCH ROS
+                    else if (value == DalneZo.REG_CSR_ROS)  //SEARCH ROS
                     {                       
                         Simu_RecoROS_befOptimization();
                         _csr = 0;   //Reset the Command register
@@ -944,7 +945,7 @@ namespace OblaTo.Cognisight
                  }
                 else
                 {
-                    Comm.Write(6, 0x60, value);
+                    Comm.Write(Constants.MOD_CS, Constants.CS_CSR, value);
                 }
             }
         }
@@ -963,7 +964,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x6a);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_HITCOUNT);
                 }
             }
         }
@@ -994,7 +995,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x6B);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_HITX);
                 }
             }
         }
@@ -1011,7 +1012,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x6C);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_HITY);
                 }
             }
         }
@@ -1025,7 +1026,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x6D);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_HITDIST);
                 }
             }
         }
@@ -1039,7 +1040,7 @@ namespace OblaTo.Cognisight
                 }
                 else
                 {
-                    return Comm.Read(6, 0x6E);
+                    return Comm.Read(Constants.MOD_CS, Constants.CS_HITCAT);
                 }
             }
         }
@@ -1049,11 +1050,11 @@ namespace OblaTo.Cognisight
             if (Enable)
             {
                 // 0x100 in the response register makes the chip take its own copy of the video.
-                Comm.Write(6, 0x75, 0x100); //Forces a copy of the image in the CM1K       
+                Comm.Write(Constants.MOD_CS, Constants.CS_RSR, 0x100); //Forces a copy of the image in the CM1K       
             }
             else 
             {
-                Comm.Write(6, 0x75, 0x000); //Disable the transfer mode        
+                Comm.Write(Constants.MOD_CS, Constants.CS_RSR, 0x000); //Disable the transfer mode        
             }
         }
         #endregion
@@ -1148,8 +1149,8 @@ namespace OblaTo.Cognisight
             Bitmap Bitmap = new Bitmap(10, 10);
             if (_platform == Platforms.V1KU_board)
             {
-                _fwidth = Comm.Read(6, 0x71);
-                _fheight = Comm.Read(6, 0x72);
+                _fwidth = Comm.Read(Constants.MOD_CS, Constants.CS_FWIDTH);
+                _fheight = Comm.Read(Constants.MOD_CS, Constants.CS_FHEIGHT);
             } 
             ReadPixels(0, 0, _fwidth, _fheight, out Bitmap);
             return Bitmap;
@@ -1556,7 +1557,7 @@ namespace OblaTo.Cognisight
         public void LearnROI(int Category)
         {
             CATL = Category;
-            CSR = 0x04;
+            CSR = ControlRegisters.LEARN;
         }
 
         public void LearnROI(int Category, bool WithRotation)
@@ -1564,7 +1565,7 @@ namespace OblaTo.Cognisight
             if (!WithRotation)
             {
                 CATL = Category;
-                CSR = 0x04;
+                CSR = ControlRegisters.LEARN;
             }
             else
             {
@@ -1593,9 +1594,9 @@ namespace OblaTo.Cognisight
                         // Writing the pattern with category 0 first makes it exist as a neuron, so
                         // the following learn with the real category can reduce overlapping
                         // neighbours.
-                        CSR = 0x04;          // Store as a new Neuron so that neighbor learning can detect its presence.
+                        CSR = ControlRegisters.LEARN;          // Store as a new Neuron so that neighbor learning can detect its presence.
                         CATL = Category;
-                        CSR = 0x04;          //learn the intended Category
+                        CSR = ControlRegisters.LEARN;          //learn the intended Category
                         ROIBitmap.RotateFlip(RotateFlipType.Rotate90FlipNone);
                     }
                     ROIBitmap.Dispose();
@@ -1617,7 +1618,7 @@ namespace OblaTo.Cognisight
             Y = ROITOP;
             //Now learn
             CATL = Category;
-            CSR = 0x04;
+            CSR = ControlRegisters.LEARN;
             if (!((DistanceToBackground == 0) || (Category == 0)))
             {
                 // Bayer regions must sit on even offsets, so shifts smaller than 2 are raised to
@@ -1631,14 +1632,14 @@ namespace OblaTo.Cognisight
                 ROILEFT = X - DistanceToBackground;
                 if (ROILEFT >= 0)
                 {
-                    CSR = 0x04;
+                    CSR = ControlRegisters.LEARN;
                 }
                 ROILEFT = X;
 
                 ROITOP = Y - DistanceToBackground;
                 if (ROITOP >= 0)
                 {
-                    CSR = 0x04;
+                    CSR = ControlRegisters.LEARN;
                 }
 
                 ROILEFT = X + DistanceToBackground;
@@ -1646,14 +1647,14 @@ namespace OblaTo.Cognisight
                 // Each shift is learned only when the shifted region stays inside the bitmap.
                 if (ROILEFT < _bitmap.Width - ROIWIDTH)
                 {
-                    CSR = 0x04;
+                    CSR = ControlRegisters.LEARN;
                 }
 
                 ROILEFT = X;
                 ROITOP = Y + DistanceToBackground;
                 if (ROITOP < _bitmap.Height - ROIHEIGHT)
                 {
-                    CSR = 0x04;
+                    CSR = ControlRegisters.LEARN;
                 }
             }
             // ROILEFT was already put back after the last shift, so only the top and the learn
@@ -1669,7 +1670,7 @@ namespace OblaTo.Cognisight
 
             //Now learn
             CATL = Category;
-            CSR = 0x04;
+            CSR = ControlRegisters.LEARN;
             if (Category != 0)
             {
                 if (DistanceToBackground != 0)
@@ -1685,25 +1686,25 @@ namespace OblaTo.Cognisight
                         ROITOP = Y - DistanceToBackground;
                         if (ROILEFT >= 0 && ROITOP >= 0)
                         {
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                         }
                         ROILEFT = X - DistanceToBackground;
                         ROITOP = Y + DistanceToBackground;
                         if (ROILEFT >= 0 && ROITOP <= _bitmap.Height - ROIHEIGHT)
                         {
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                         }
                         ROILEFT = X + DistanceToBackground;
                         ROITOP = Y - DistanceToBackground;
                         if (ROILEFT < _bitmap.Width - ROIWIDTH && ROITOP >= 0)
                         {
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                         }
                         ROILEFT = X + DistanceToBackground;
                         ROITOP = Y + DistanceToBackground;
                         if (ROILEFT < _bitmap.Width - ROIWIDTH && ROITOP < _bitmap.Height - ROIHEIGHT)
                         {
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                         }
                     }
                     else
@@ -1711,28 +1712,28 @@ namespace OblaTo.Cognisight
                         ROILEFT = X - DistanceToBackground;
                         if (ROILEFT >= 0)
                         {
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                         }
                         ROILEFT = X;
 
                         ROITOP = Y - DistanceToBackground;
                         if (ROITOP >= 0)
                         {
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                         }
 
                         ROILEFT = X + DistanceToBackground;
                         ROITOP = Y;
                         if (ROILEFT < _bitmap.Width - ROIWIDTH)
                         {
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                         }
 
                         ROILEFT = X;
                         ROITOP = Y + DistanceToBackground;
                         if (ROITOP < _bitmap.Height - ROIHEIGHT)
                         {
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                         }
                     }
                 }
@@ -1751,7 +1752,7 @@ namespace OblaTo.Cognisight
 
             //Now learn
             CATL = Category;
-            CSR = 0x04;
+            CSR = ControlRegisters.LEARN;
 
             if ((Category != 0) && (DistanceToExamples != 0))
             {
@@ -1769,27 +1770,27 @@ namespace OblaTo.Cognisight
                         // Each neighbouring position is first learned as background and then as
                         // the category. This adds shifted examples of the object while letting the
                         // chip limit their influence fields.
-                        CATL = 0; CSR = 0x04;
-                        CATL = Category; CSR = 0x04;
+                        CATL = 0; CSR = ControlRegisters.LEARN;
+                        CATL = Category; CSR = ControlRegisters.LEARN;
                     }
 
                     ROITOP = Y + DistanceToExamples;
                     if (ROILEFT >= 0 && ROITOP < _bitmap.Height - ROIHEIGHT)
                     {
-                        CATL = 0; CSR = 0x04;
-                        CATL = Category; CSR = 0x04;
+                        CATL = 0; CSR = ControlRegisters.LEARN;
+                        CATL = Category; CSR = ControlRegisters.LEARN;
                     }
                     ROILEFT = X + DistanceToExamples;
                     if (ROILEFT <= _bitmap.Width - ROIWIDTH && ROITOP < _bitmap.Height - ROIHEIGHT)
                     {
-                        CATL = 0; CSR = 0x04;
-                        CATL = Category; CSR = 0x04;
+                        CATL = 0; CSR = ControlRegisters.LEARN;
+                        CATL = Category; CSR = ControlRegisters.LEARN;
                     }
                     ROITOP = Y - DistanceToExamples;
                     if (ROILEFT < _bitmap.Width - ROIWIDTH && ROITOP >= 0)
                     {
-                        CATL = 0; CSR = 0x04;
-                        CATL = Category; CSR = 0x04;
+                        CATL = 0; CSR = ControlRegisters.LEARN;
+                        CATL = Category; CSR = ControlRegisters.LEARN;
                     }
                 }
             }
@@ -1804,7 +1805,7 @@ namespace OblaTo.Cognisight
 
             //Now learn
             CATL = Category;
-            CSR = 0x04;
+            CSR = ControlRegisters.LEARN;
 
             if ((Category != 0) && (DistanceToExamples != 0))
             {
@@ -1821,26 +1822,26 @@ namespace OblaTo.Cognisight
                         ROITOP = Y - DistanceToExamples;
                         if (ROILEFT >= 0 && ROITOP >= 0)
                         {
-                            CATL = 0; CSR = 0x04;
-                            CATL = Category; CSR = 0x04;
+                            CATL = 0; CSR = ControlRegisters.LEARN;
+                            CATL = Category; CSR = ControlRegisters.LEARN;
                         }
                         ROITOP = Y + DistanceToExamples;
                         if (ROILEFT >= 0 && ROITOP < _bitmap.Height - ROIHEIGHT)
                         {
-                            CATL = 0; CSR = 0x04;
-                            CATL = Category; CSR = 0x04;
+                            CATL = 0; CSR = ControlRegisters.LEARN;
+                            CATL = Category; CSR = ControlRegisters.LEARN;
                         }
                         ROILEFT = X + DistanceToExamples;
                         if (ROILEFT < _bitmap.Width - ROIWIDTH && ROITOP < _bitmap.Height - ROIHEIGHT)
                         {
-                            CATL = 0; CSR = 0x04;
-                            CATL = Category; CSR = 0x04;
+                            CATL = 0; CSR = ControlRegisters.LEARN;
+                            CATL = Category; CSR = ControlRegisters.LEARN;
                         }
                         ROITOP = Y - DistanceToExamples;
                         if (ROILEFT < _bitmap.Width - ROIWIDTH && ROITOP >= 0)
                         {
-                            CATL = 0; CSR = 0x04;
-                            CATL = Category; CSR = 0x04;
+                            CATL = 0; CSR = ControlRegisters.LEARN;
+                            CATL = Category; CSR = ControlRegisters.LEARN;
                         }
                     }
                     else
@@ -1849,32 +1850,32 @@ namespace OblaTo.Cognisight
                         ROITOP = Y - DistanceToExamples;
                         if (ROITOP >= 0)
                         {
-                            CATL = 0; CSR = 0x04;
-                            CATL = Category; CSR = 0x04;
+                            CATL = 0; CSR = ControlRegisters.LEARN;
+                            CATL = Category; CSR = ControlRegisters.LEARN;
                         }
 
                         ROILEFT = X - DistanceToExamples;
                         ROITOP = Y;
                         if (ROILEFT >= 0)
                         {
-                            CATL = 0; CSR = 0x04;
-                            CATL = Category; CSR = 0x04;
+                            CATL = 0; CSR = ControlRegisters.LEARN;
+                            CATL = Category; CSR = ControlRegisters.LEARN;
                         }
 
                         ROILEFT = X + DistanceToExamples;
                         ROITOP = Y;
                         if (ROILEFT < _bitmap.Width - ROIWIDTH)
                         {
-                            CATL = 0; CSR = 0x04;
-                            CATL = Category; CSR = 0x04;
+                            CATL = 0; CSR = ControlRegisters.LEARN;
+                            CATL = Category; CSR = ControlRegisters.LEARN;
                         }
 
                         ROILEFT = X;
                         ROITOP = Y + DistanceToExamples;
                         if (ROITOP < _bitmap.Height - ROIHEIGHT)
                         {
-                            CATL = 0; CSR = 0x04;
-                            CATL = Category; CSR = 0x04;
+                            CATL = 0; CSR = ControlRegisters.LEARN;
+                            CATL = Category; CSR = ControlRegisters.LEARN;
                         }
                     }
                 }
@@ -2125,7 +2126,7 @@ namespace OblaTo.Cognisight
                     // learned as background and then as the category.
                     if (Category == 0)
                     {
-                        CSR = 0x04;
+                        CSR = ControlRegisters.LEARN;
                     }
                     else
                     {
@@ -2133,14 +2134,14 @@ namespace OblaTo.Cognisight
                         status = DalneZo.NSR;
                         if (status == DalneZo.NSR_UNKNOWN)
                         {
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                         }
                         if (status == DalneZo.NSR_UNCERTAIN)
                         {
                             CATL = 0;
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
                             CATL = Category;
-                            CSR = 0x04; //this will improve the recognition rate allow to learn multiple patterns
+                            CSR = ControlRegisters.LEARN; //this will improve the recognition rate allow to learn multiple patterns
                         }
                     }
                 }
@@ -2977,98 +2978,98 @@ namespace OblaTo.Cognisight
                 switch (j)
                 {
                     case 0:
-                        Module = 0x06;
-                        Register = 0x75;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_RSR;
                         Data = RSR;
                         break;
                     case 1:
-                        Module = 0x06;
-                        Register = 0x61;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_RLEFT;
                         Data = ROILEFT;
                         break;
                     case 2:
-                        Module = 0x06;
-                        Register = 0x62;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_RTOP;
                         Data = ROITOP;
                         break;
                     case 3:
-                        Module = 0x06;
+                        Module = Constants.MOD_CS;
                         Register = 0x80;
                         Data = ROIFEAT;
                         break;
                     case 4:
-                        Module = 0x01;
-                        Register = 0x13;
+                        Module = Constants.MOD_CM;
+                        Register = Constants.CM_NWIDTH;
                         Data = ROIWIDTH;
                         break;
                     case 5:
-                        Module = 0x01;
-                        Register = 0x14;
+                        Module = Constants.MOD_CM;
+                        Register = Constants.CM_NHEIGHT;
                         Data = ROIHEIGHT;
                         break;
                     case 6:
-                        Module = 0x01;
-                        Register = 0x15;
+                        Module = Constants.MOD_CM;
+                        Register = Constants.CM_BWIDTH;
                         Data = BWIDTH;
                         break;
                     case 7:
-                        Module = 0x01;
-                        Register = 0x16;
+                        Module = Constants.MOD_CM;
+                        Register = Constants.CM_BHEIGHT;
                         Data = BHEIGHT;
                         break;
                     case 8:
-                        Module = 0x06;
-                        Register = 0x66;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_ALEFT;
                         Data = ROSLEFT;
                         break;
                     case 9:
-                        Module = 0x06;
-                        Register = 0x67;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_ATOP;
                         Data = ROSTOP;
                         break;
                     case 10:
-                        Module = 0x06;
-                        Register = 0x68;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_AWIDTH;
                         Data = ROSWIDTH;
                         break;
                     case 11:
-                        Module = 0x06;
-                        Register = 0x69;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_AHEIGHT;
                         Data = ROSHEIGHT;
                         break;
                     case 12:
-                        Module = 0x06;
-                        Register = 0x73;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_STEPX;
                         Data = ROSSTEPX;
                         break;
                     case 13:
-                        Module = 0x06;
-                        Register = 0x74;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_STEPY;
                         Data = ROSSTEPY;
                         break;
                     case 14:
-                        Module = 0x06;
-                        Register = 0x71;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_FWIDTH;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 15:
-                        Module = 0x06;
-                        Register = 0x72;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_FHEIGHT;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 16:
-                        Module = 0x06;
-                        Register = 0x41;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_FCOUNT;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 17:
-                        Module = 0x06;
-                        Register = 0x43;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_TRIGDIV;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 18:
-                        Module = 0x06;
-                        Register = 0x44;
+                        Module = Constants.MOD_CS;
+                        Register = Constants.CS_TRIGLAPSE;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 19:
@@ -3077,68 +3078,68 @@ namespace OblaTo.Cognisight
                         Data = Comm.Read(Module, Register);
                         break;
                     case 20:
-                        Module = 0x04;
+                        Module = Constants.MOD_CMOS;
                         Register = 0x0D;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 21:
-                        Module = 0x04;
-                        Register = 0x01;
+                        Module = Constants.MOD_CMOS;
+                        Register = Constants.MI_LEFT;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 22:
-                        Module = 0x04;
-                        Register = 0x02;
+                        Module = Constants.MOD_CMOS;
+                        Register = Constants.MI_TOP;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 23:
-                        Module = 0x04;
-                        Register = 0x04;
+                        Module = Constants.MOD_CMOS;
+                        Register = Constants.MI_WIDTH;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 24:
-                        Module = 0x04;
-                        Register = 0x03;
+                        Module = Constants.MOD_CMOS;
+                        Register = Constants.MI_HEIGHT;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 25:
-                        Module = 0x04;
+                        Module = Constants.MOD_CMOS;
                         Register = 0x05;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 26:
-                        Module = 0x04;
-                        Register = 0x35;
+                        Module = Constants.MOD_CMOS;
+                        Register = Constants.MI_GAIN;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 27:
-                        Module = 0x04;
-                        Register = 0x0B;
+                        Module = Constants.MOD_CMOS;
+                        Register = Constants.MI_SHUTTER;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 28:
-                        Module = 0x04;
-                        Register = 0x07;
+                        Module = Constants.MOD_CMOS;
+                        Register = Constants.MI_TRIGGER;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 29:
-                        Module = 0x04;
-                        Register = 0xAF;
+                        Module = Constants.MOD_CMOS;
+                        Register = Constants.MI_AGC;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 30:
-                        Module = 0x02;
+                        Module = Constants.MOD_HW;
                         Register = 0x21;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 31:
-                        Module = 0x02;
-                        Register = 0x20;
+                        Module = Constants.MOD_HW;
+                        Register = V1kuBoard.EB_CSR;
                         Data = Comm.Read(Module, Register);
                         break;
                     case 32:
-                        Module = 0x02;
-                        Register = 0x25;
+                        Module = Constants.MOD_HW;
+                        Register = V1kuBoard.EB_SLPW;
                         Data = Comm.Read(Module, Register);
                         break;
                 }
@@ -3149,8 +3150,8 @@ namespace OblaTo.Cognisight
                 Settings[i * 4 + 3] = (byte)(Data & 0xff);
             }
             //NSR excluded too specific
-            Settings[i * 4] = 0x01;
-            Settings[i * 4 + 1] = 0x1c;
+            Settings[i * 4] = Constants.MOD_CM;
+            Settings[i * 4 + 1] = Constants.CM_RSR;
             Settings[i * 4 + 2] = (byte)((SavRSR & 0xff00) >> 8);
             Settings[i * 4 + 3] = (byte)(SavRSR & 0xff);
             Settings[i * 4 + 4] = 0xff; //end of file marker
@@ -3166,68 +3167,68 @@ namespace OblaTo.Cognisight
             {
                 return; //not a direct Value required by the algo
             }
-            if (Module == 0x01)
+            if (Module == Constants.MOD_CM)
             {
                 switch (Register)
                 {
                     default:
                         return;//not a direct Value required by the algo
-                    case 0x13:
+                    case Constants.CM_NWIDTH:
                         ROIWIDTH = Data;
                         break;
-                    case 0x14:
+                    case Constants.CM_NHEIGHT:
                         ROIHEIGHT = Data;
                         break;
-                    case 0x15:
+                    case Constants.CM_BWIDTH:
                         BWIDTH = Data;
                         break;
-                    case 0x16:
+                    case Constants.CM_BHEIGHT:
                         BHEIGHT = Data;
                         break;
                 }
                 return;
             }
-            if (Module == 0x06)  //Directs CSR register settings
+            if (Module == Constants.MOD_CS)  //Directs CSR register settings
             {
                 switch (Register)
                 {
                     default:
                         return; //not a direct Value required by the algo
-                    case 0x41:
-                        Comm.Write(6, 0x41, Data);
+                    case Constants.CS_FCOUNT:
+                        Comm.Write(Constants.MOD_CS, Constants.CS_FCOUNT, Data);
                         break;
-                    case 0x42:
+                    case Constants.CS_FCOUNTED:
                         return; //not a direct Value required by the algo
-                    case 0x43:
-                        Comm.Write(6, 0x43, Data);
+                    case Constants.CS_TRIGDIV:
+                        Comm.Write(Constants.MOD_CS, Constants.CS_TRIGDIV, Data);
                         break;
-                    case 0x44:
-                        Comm.Write(6, 0x44, Data);
+                    case Constants.CS_TRIGLAPSE:
+                        Comm.Write(Constants.MOD_CS, Constants.CS_TRIGLAPSE, Data);
                         break;
-                    case 0x63:
+                    case Constants.CS_RECODIST:
                         break;
-                    case 0x64:
+                    case Constants.CS_RECOCAT:
                         break;
-                    case 0x65:
+                    case Constants.CS_CATL:
                         break;
-                    case 0x6A:
+                    case Constants.CS_HITCOUNT:
                         break;
-                    case 0x6B:
+                    case Constants.CS_HITX:
                         break;
-                    case 0x6C:
+                    case Constants.CS_HITY:
                         break;
-                    case 0x6D:
+                    case Constants.CS_HITDIST:
                         break;
-                    case 0x6E:
+                    case Constants.CS_HITCAT:
                         break;
-                    case 0x6F:
+                    case Constants.CS_INIT:
                         break;
-                    case 0x70:
+                    case Constants.CS_PAGENUM:
                         return; //not a direct Value required by the algo
-                    case 0x61:
+                    case Constants.CS_RLEFT:
                         ROILEFT = Data;
                         break;
-                    case 0x62:
+                    case Constants.CS_RTOP:
                         ROITOP = Data;
                         break;
                     // The feature method is set through ROIFEAT, which also rebuilds the image
@@ -3235,31 +3236,31 @@ namespace OblaTo.Cognisight
                     case 0x80:
                         ROIFEAT = Data;
                         break;
-                    case 0x66:
+                    case Constants.CS_ALEFT:
                         ROSLEFT = Data;
                         break;
-                    case 0x67:
+                    case Constants.CS_ATOP:
                         ROSTOP = Data;
                         break;
-                    case 0x68:
+                    case Constants.CS_AWIDTH:
                         ROSWIDTH = Data;
                         break;
-                    case 0x69:
+                    case Constants.CS_AHEIGHT:
                         ROSHEIGHT = Data;
                         break;
-                    case 0x71:
-                        Comm.Write(6, 0x71, Data);
+                    case Constants.CS_FWIDTH:
+                        Comm.Write(Constants.MOD_CS, Constants.CS_FWIDTH, Data);
                         break;
-                    case 0x72:
-                        Comm.Write(6, 0x72, Data);
+                    case Constants.CS_FHEIGHT:
+                        Comm.Write(Constants.MOD_CS, Constants.CS_FHEIGHT, Data);
                         break;
-                    case 0x73:
+                    case Constants.CS_STEPX:
                         ROSSTEPX = Data;
                         break;
-                    case 0x74:
+                    case Constants.CS_STEPY:
                         ROSSTEPY = Data;
                         break;
-                    case 0x75:
+                    case Constants.CS_RSR:
                         RSR = Data;
                         break;
                 }
@@ -3645,7 +3646,7 @@ namespace OblaTo.Cognisight
                                     break;
                             }
                             CATL = CatAlloc;
-                            CSR = 0x04;
+                            CSR = ControlRegisters.LEARN;
 
                         }
                         else
@@ -3656,14 +3657,14 @@ namespace OblaTo.Cognisight
                             if (NSR == DalneZo.NSR_UNCERTAIN)
                             {
                                 CATL = RecoCat;
-                                CSR = 0x04; //increase micro-category
+                                CSR = ControlRegisters.LEARN; //increase micro-category
                             }
                             if (NSR == DalneZo.NSR_IDENTIFIED && DalneZo.NCOUNT == 1)  //WIN NEIGHB NSR_IDENTIFIED
                             {
                                 CATL = 0;
-                                CSR = 0x04;
+                                CSR = ControlRegisters.LEARN;
                                 CATL = RecoCat;
-                                CSR = 0x04; //this will improve the recognition rate allow to learn multiple patterns
+                                CSR = ControlRegisters.LEARN; //this will improve the recognition rate allow to learn multiple patterns
                             }
                         }
                     }

@@ -167,12 +167,12 @@ namespace OblaTo.Dalnezo
                 if (_platform == Platforms.Simulation) { return _CMsimu.NCR; }
                 // Every hardware register is read and written through Comm on bus 1; the second
                 // argument is the register address.
-                return this.Comm.Read(1, 0x00);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_NCR);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.NCR = value; }
-                else { Comm.Write(1, 0x00, value); }
+                else { Comm.Write(Constants.MOD_CM, Constants.CM_NCR, value); }
             }
         }
 
@@ -188,12 +188,12 @@ namespace OblaTo.Dalnezo
             get
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.COMP; }
-                return this.Comm.Read(1, 0x01);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_COMP);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.COMP = value; }
-                else { this.Comm.Write(1, 0x01, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_COMP, value); }
             }
         }
 
@@ -210,12 +210,12 @@ namespace OblaTo.Dalnezo
             {
                 // In simulation, reading LCOMP does not reach _CMsimu and always returns 0xffff.
                 if (_platform == Platforms.Simulation) { return 0xffff; }
-                return this.Comm.Read(1, 0x02);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_LCOMP);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.LCOMP = value; }
-                else { this.Comm.Write(1, 0x02, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_LCOMP, value); }
             }
         }
 
@@ -231,7 +231,7 @@ namespace OblaTo.Dalnezo
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.DIST; }
                 // Reads the same address (0x03) that INDEXCOMP uses.
-                return this.Comm.Read(1, 0x03);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_DIST);
             }
         }
 
@@ -245,12 +245,12 @@ namespace OblaTo.Dalnezo
                 // In simulation, reading INDEXCOMP always returns 0xffff; on hardware it reads
                 // address 0x03, the same as DIST.
                 if (_platform == Platforms.Simulation) { return 0xffff; }
-                return this.Comm.Read(1, 0x03);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_INDEXCOMP);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.INDEXCOMP = value; }
-                else { this.Comm.Write(1, 0x03, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_INDEXCOMP, value); }
             }
         }
 
@@ -264,12 +264,12 @@ namespace OblaTo.Dalnezo
             get
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.CAT; }
-                return this.Comm.Read(1, 0x04);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_CAT);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.CAT = value; }
-                else { this.Comm.Write(1, 0x04, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_CAT, value); }
             }
         }
 
@@ -283,12 +283,12 @@ namespace OblaTo.Dalnezo
             get
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.AIF; };
-                return Comm.Read(1, 0x05);
+                return Comm.Read(Constants.MOD_CM, Constants.CM_AIF);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.AIF = value; }
-                else { this.Comm.Write(1, 0x05, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_AIF, value); }
             }
         }
 
@@ -302,12 +302,12 @@ namespace OblaTo.Dalnezo
             get
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.MINIF; };
-                return this.Comm.Read(1, 0x06);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_MINIF);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.MINIF = value; }
-                else { this.Comm.Write(1, 0x06, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_MINIF, value); }
             }
         }
 
@@ -321,12 +321,12 @@ namespace OblaTo.Dalnezo
             get
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.MAXIF; };
-                return this.Comm.Read(1, 0x07);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_MAXIF);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.MAXIF = value; }
-                else { Comm.Write(1, 0x07, value); }
+                else { Comm.Write(Constants.MOD_CM, Constants.CM_MAXIF, value); }
             }
         }
 
@@ -339,7 +339,7 @@ namespace OblaTo.Dalnezo
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.TESTCOMP = value; }
-                else { this.Comm.Write(1, 0x08, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_TESTCOMP, value); }
             }
         }
 
@@ -351,7 +351,7 @@ namespace OblaTo.Dalnezo
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.TESTCAT = value; }
-                else { this.Comm.Write(1, 0x09, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_TESTCAT, value); }
             }
         }
 
@@ -365,7 +365,7 @@ namespace OblaTo.Dalnezo
             get
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.NID; }
-                return this.Comm.Read(1, 0x0A);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_NID);
             }
         }
 
@@ -378,12 +378,12 @@ namespace OblaTo.Dalnezo
             get
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.GCR; }
-                return this.Comm.Read(1, 0x0B);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_GCR);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.GCR = value; }
-                else { Comm.Write(1, 0x0B, value); }
+                else { Comm.Write(Constants.MOD_CM, Constants.CM_GCR, value); }
             }
         }
 
@@ -396,7 +396,7 @@ namespace OblaTo.Dalnezo
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.RESETCHAIN = value; }
-                else { this.Comm.Write(1, 0x0C, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_RESETCHAIN, value); }
             }
         }
 
@@ -410,12 +410,12 @@ namespace OblaTo.Dalnezo
             get
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.NSR; }
-                return this.Comm.Read(1, 0x0D);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_NSR);
             }
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.NSR = value; }
-                else { this.Comm.Write(1, 0x0D, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_NSR, value); }
             }
         }
 
@@ -430,7 +430,7 @@ namespace OblaTo.Dalnezo
             {
                 if (_platform == Platforms.Simulation) { return _CMsimu.NCOUNT; }
                 // Reads address 0x0F; the FORGET setter writes to that same address.
-                return this.Comm.Read(1, 0x0F);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_NCOUNT);
             }
         }
 
@@ -443,7 +443,7 @@ namespace OblaTo.Dalnezo
             set
             {
                 if (_platform == Platforms.Simulation) { _CMsimu.FORGET = value; }
-                else { this.Comm.Write(1, 0x0F, value); }
+                else { this.Comm.Write(Constants.MOD_CM, Constants.CM_FORGET, value); }
             }
         }
 
@@ -458,12 +458,12 @@ namespace OblaTo.Dalnezo
             {
                 // In simulation RSR always reads 0 and writes are ignored.
                 if (_platform == Platforms.Simulation) { return 0x00; }
-                return this.Comm.Read(1, 0x1C);
+                return this.Comm.Read(Constants.MOD_CM, Constants.CM_RSR);
             }
             set
             {
                 if (_platform != Platforms.Simulation)
-                { this.Comm.Write(1, 0x1C, value); }
+                { this.Comm.Write(Constants.MOD_CM, Constants.CM_RSR, value); }
             }
         }
         #endregion
@@ -486,7 +486,7 @@ namespace OblaTo.Dalnezo
             // uncommited and have their maximum influence field reset to default.
             FORGET = (int)0;
             // dedicated all further instruction to only the selected neurons
-            NSR = (int)0x0010;
+            NSR = NSR_RST_INF_CNT;
             // reset the chain pointer to the first neuron
             RESETCHAIN = (int)0;
             // write the test component to provoke their reset
@@ -518,7 +518,7 @@ namespace OblaTo.Dalnezo
             bool global = false;
             // NSR must be read before any component is sent, because it decides whether the last
             // component goes to COMP or LCOMP.
-            if (NSR == 0x0010) { global = true; }    // Global Broadcast
+            if (NSR == NSR_RST_INF_CNT) { global = true; }    // Global Broadcast
             if (len > MAXCOMP) { len = MAXCOMP; }   // DalneZo Maximum 256 components (consider the last one outside the loop)
             // Only the boards get the burst path; every other platform value, including
             // Simulation, writes one component at a time through COMP.
@@ -568,7 +568,7 @@ namespace OblaTo.Dalnezo
             bool global = false;
             // NSR is read before NCR or GCR is written, so the context goes to the register that
             // matches the current mode.
-            if (NSR == 0x0010) { global = true; }    // Global Broadcast
+            if (NSR == NSR_RST_INF_CNT) { global = true; }    // Global Broadcast
             if (len > MAXCOMP) { len = MAXCOMP; } // 256
 
             // Set the context into NCR or GCR
@@ -670,7 +670,7 @@ namespace OblaTo.Dalnezo
             if (Index >= NCOUNT) { return; }
 
             int nsr_Save = NSR;
-            NSR = 0x0010;
+            NSR = NSR_RST_INF_CNT;
             RESETCHAIN = 0x00;
             // Each CAT read moves the chain pointer to the next neuron, so Index reads land on
             // neuron Index (counting from zero).
@@ -727,7 +727,7 @@ namespace OblaTo.Dalnezo
             int value;
 
             int NSRSave = NSR;
-            NSR = 0x0010;
+            NSR = NSR_RST_INF_CNT;
             RESETCHAIN = (int)0x00;
 
             for (int j = 0; j < neurons; j++)
@@ -783,7 +783,7 @@ namespace OblaTo.Dalnezo
             byte[] vector = new byte[512];
 
             int NSRSave = NSR;
-            NSR = 0x0010;
+            NSR = NSR_RST_INF_CNT;
             RESETCHAIN = (int)0x00;
 
             for (int j = 0; j < neurons; j++)
@@ -866,7 +866,7 @@ namespace OblaTo.Dalnezo
                 FORGET = 0x00;
 
                 // Select All Neurons
-                NSR = (int)0x0010;
+                NSR = NSR_RST_INF_CNT;
 
                 // Reset the chain pointer to first selected neuron
                 RESETCHAIN = (int)0x00;
@@ -1031,7 +1031,7 @@ namespace OblaTo.Dalnezo
                 byte[] NSRByte = new byte[512]; // Datas conversion for CMX
 
                 //Access the selected Neurons
-                NSR = 0x0010;
+                NSR = NSR_RST_INF_CNT;
                 // The chain pointer is reset after the mode is set, so the reading starts at the first
                 // neuron.
                 RESETCHAIN = (int)0x00;

@@ -51,7 +51,7 @@ namespace OblaTo.Hardware
         {
             get
             {
-                return Comm.Read(2, 36).ToString();
+                return Comm.Read(Constants.MOD_HW, 36).ToString();
             }
         }
 
@@ -61,10 +61,10 @@ namespace OblaTo.Hardware
         {
             // AGC is controlled by the low two bits of register 175 of module 4. The getter
             // reports on if either bit is set.
-            set { if (value) { Comm.Write(4, 175, 3); } else Comm.Write(4, 175, 0); }
+            set { if (value) { Comm.Write(Constants.MOD_CMOS, Constants.MI_AGC, 3); } else Comm.Write(Constants.MOD_CMOS, Constants.MI_AGC, 0); }
             get
             {
-                int AGCCSR = Comm.Read(4, 175);
+                int AGCCSR = Comm.Read(Constants.MOD_CMOS, Constants.MI_AGC);
                 if ((AGCCSR & 3) != 0) { return true; }
                 else return false;
             }
@@ -77,18 +77,18 @@ namespace OblaTo.Hardware
             { 
                 // Register 175 is cleared before the range check, so AGC is turned off even when
                 // the gain value is rejected.
-                Comm.Write(4, 175, 0);
+                Comm.Write(Constants.MOD_CMOS, Constants.MI_AGC, 0);
                 // Only gains from 16 to 64 are written. Values outside that range are silently
                 // ignored.
-                if ((value >= 16) & (value <= 64)) { Comm.Write(4, 53, value); }
+                if ((value >= 16) & (value <= 64)) { Comm.Write(Constants.MOD_CMOS, Constants.MI_GAIN, value); }
             }
             get
             {
-                int AGCCSR = Comm.Read(4, 175);
+                int AGCCSR = Comm.Read(Constants.MOD_CMOS, Constants.MI_AGC);
                 // With both AGC bits set, the getter reads register 186 instead of the manual gain
                 // register.
-                if ((AGCCSR & 3) == 3) { return Comm.Read(4, 186); }
-                else return Comm.Read(4, 53);
+                if ((AGCCSR & 3) == 3) { return Comm.Read(Constants.MOD_CMOS, 186); }
+                else return Comm.Read(Constants.MOD_CMOS, Constants.MI_GAIN);
             }
         }
 
@@ -98,15 +98,15 @@ namespace OblaTo.Hardware
             set 
             { 
                 // AGC is cleared first, as in GAIN. Only values up to 480 are written.
-                Comm.Write(4, 175, 0);
-                if (value <= 480) { Comm.Write(4, 11, value); }
+                Comm.Write(Constants.MOD_CMOS, Constants.MI_AGC, 0);
+                if (value <= 480) { Comm.Write(Constants.MOD_CMOS, Constants.MI_SHUTTER, value); }
             }
             get
             {
-                int AGCCSR = Comm.Read(4, 175);
+                int AGCCSR = Comm.Read(Constants.MOD_CMOS, Constants.MI_AGC);
                 // With AGC fully on, the getter reads register 187 instead of register 11.
-                if ((AGCCSR & 3) == 3) { return Comm.Read(4, 187); }
-                else return Comm.Read(4, 11);
+                if ((AGCCSR & 3) == 3) { return Comm.Read(Constants.MOD_CMOS, 187); }
+                else return Comm.Read(Constants.MOD_CMOS, Constants.MI_SHUTTER);
             }
         }
 
@@ -118,19 +118,19 @@ namespace OblaTo.Hardware
                 // The getter only reports true when register 7 reads exactly 920.
                 if (value)			//---------------------------------------------------------------------------------- Enable TRIGger
                 {
-                    Comm.Write(4, 71, 0x8081);
-                    Comm.Write(4, EB_CSR, 516);
-                    Comm.Write(4, 7, 920);
+                    Comm.Write(Constants.MOD_CMOS, 71, 0x8081);
+                    Comm.Write(Constants.MOD_CMOS, EB_CSR, 516);
+                    Comm.Write(Constants.MOD_CMOS, Constants.MI_TRIGGER, 920);
                 }
                 else					//------------------------------------------------------------------------ Trigger Disable
                 {
-                    Comm.Write(4, 7, 904);		//Change back to Free-Run ///0x388
-                    Comm.Write(4, 12, 3);		//reset to mask 3 /// 0xC
+                    Comm.Write(Constants.MOD_CMOS, Constants.MI_TRIGGER, 904);		//Change back to Free-Run ///0x388
+                    Comm.Write(Constants.MOD_CMOS, 12, 3);		//reset to mask 3 /// 0xC
                 }
             }
             get
             {
-                int TrigCSR = Comm.Read(4, 7);
+                int TrigCSR = Comm.Read(Constants.MOD_CMOS, Constants.MI_TRIGGER);
                 if (TrigCSR == 920) { return true; }
                 else return false;
             }
@@ -144,11 +144,11 @@ namespace OblaTo.Hardware
                 // Values below 1 are clamped to 1.
                 if (value < 1)
                 {
-                    Comm.Write(4, 1, 1);
+                    Comm.Write(Constants.MOD_CMOS, Constants.MI_LEFT, 1);
                 }
-                else { Comm.Write(4, 1, value); }
+                else { Comm.Write(Constants.MOD_CMOS, Constants.MI_LEFT, value); }
             }
-            get { return Comm.Read(4, 1); }
+            get { return Comm.Read(Constants.MOD_CMOS, Constants.MI_LEFT); }
         }
 
         public int TOP
@@ -158,11 +158,11 @@ namespace OblaTo.Hardware
                 // Values below 4 are clamped to 4.
                 if (value < 4)
                 {
-                    Comm.Write(4, 2, 4);
+                    Comm.Write(Constants.MOD_CMOS, Constants.MI_TOP, 4);
                 }
-                else { Comm.Write(4, 2, value); }
+                else { Comm.Write(Constants.MOD_CMOS, Constants.MI_TOP, value); }
             }
-            get { return Comm.Read(4, 2); }
+            get { return Comm.Read(Constants.MOD_CMOS, Constants.MI_TOP); }
         }
 
         public int HEIGHT
@@ -174,19 +174,19 @@ namespace OblaTo.Hardware
                 {
                     value = 480;
                 }
-                Comm.Write(4, 3, value);
-                Comm.Write(6, 114, value); //sets the number of output rows HOUT
+                Comm.Write(Constants.MOD_CMOS, Constants.MI_HEIGHT, value);
+                Comm.Write(Constants.MOD_CS, Constants.CS_FHEIGHT, value); //sets the number of output rows HOUT
 
                 // If the shutter is larger than the new height, AGC is turned off and the shutter
                 // is reduced to the height.
-                int shutter_temp = Comm.Read(4, 11);
+                int shutter_temp = Comm.Read(Constants.MOD_CMOS, Constants.MI_SHUTTER);
                 if (shutter_temp > value)
                 {
-                    Comm.Write(4, 175, 0x00);
-                    Comm.Write(4, 11, value);
+                    Comm.Write(Constants.MOD_CMOS, Constants.MI_AGC, 0x00);
+                    Comm.Write(Constants.MOD_CMOS, Constants.MI_SHUTTER, value);
                 }
             }
-            get { return Comm.Read(4, 3); }
+            get { return Comm.Read(Constants.MOD_CMOS, Constants.MI_HEIGHT); }
         }
 
         public int WIDTH
@@ -213,8 +213,8 @@ namespace OblaTo.Hardware
                         width -= remainderFrac;
                     }
                 }
-                Comm.Write(4, 4, width);
-                Comm.Write(6, 113, width); //sets the number of output columns HOUT
+                Comm.Write(Constants.MOD_CMOS, Constants.MI_WIDTH, width);
+                Comm.Write(Constants.MOD_CS, Constants.CS_FWIDTH, width); //sets the number of output columns HOUT
                 // The following message is put in place to ensure proper framing for OmniVision camera
                 // if less than 660 by some remainder,  set the pixel delay, 
                 // this will take into account how long to delay before a new frame is being sent. 
@@ -223,25 +223,25 @@ namespace OblaTo.Hardware
                     // For widths below 660, the gap up to 660 is written as the pixel delay; for
                     // example a width of 640 writes 20. Register 5 is not touched for widths of
                     // 660 or more.
-                    Comm.Write(4, 5, 660 - width);
+                    Comm.Write(Constants.MOD_CMOS, 5, 660 - width);
                 }
             }
-            get { return Comm.Read(4, 4); }
+            get { return Comm.Read(Constants.MOD_CMOS, Constants.MI_WIDTH); }
         }
 
         // Image Acquisition
         public void Grab()
         {
             // Writing 1 to register 96 of module 6 starts one capture.
-            Comm.Write(6, 96, 1);
+            Comm.Write(Constants.MOD_CS, Constants.CS_CSR, 1);
         }
 
         public void ReadPixels(out Byte[] Buffer, out int Width, out  int Height)
         {
             // The image size comes from the output column and row registers, so it follows the
             // last SetBinning, WIDTH or HEIGHT. One byte is read per pixel.
-            Width = Comm.Read(6, 113);
-            Height = Comm.Read(6, 114);
+            Width = Comm.Read(Constants.MOD_CS, Constants.CS_FWIDTH);
+            Height = Comm.Read(Constants.MOD_CS, Constants.CS_FHEIGHT);
             Comm.Read_Memory((long)(0x05000000), (long)(Width * Height), out Buffer);
         }
 
@@ -253,7 +253,7 @@ namespace OblaTo.Hardware
             {
                 Buffer = new Byte[Width * Height];
                 Byte[] rowBuffer = new Byte[Width];
-                int ImageWidth = Comm.Read(6, 113);
+                int ImageWidth = Comm.Read(Constants.MOD_CS, Constants.CS_FWIDTH);
                 long memAddr;
                 for (int i = 0; i < Height; i++)
                 {
@@ -299,13 +299,13 @@ namespace OblaTo.Hardware
             {
                 // The full sensor window is restored before binning is applied, and the output
                 // size is set to the binned size.
-                Comm.Write(4, 1, 1);
-                Comm.Write(4, 2, 4);
-                Comm.Write(4, 3, 480);
-                Comm.Write(4, 4, 752);
-                Comm.Write(4, 13, binning_control);
-                Comm.Write(6, 113, width);
-                Comm.Write(6, 114, height);
+                Comm.Write(Constants.MOD_CMOS, Constants.MI_LEFT, 1);
+                Comm.Write(Constants.MOD_CMOS, Constants.MI_TOP, 4);
+                Comm.Write(Constants.MOD_CMOS, Constants.MI_HEIGHT, 480);
+                Comm.Write(Constants.MOD_CMOS, Constants.MI_WIDTH, 752);
+                Comm.Write(Constants.MOD_CMOS, 13, binning_control);
+                Comm.Write(Constants.MOD_CS, Constants.CS_FWIDTH, width);
+                Comm.Write(Constants.MOD_CS, Constants.CS_FHEIGHT, height);
             }
         }
         
@@ -313,7 +313,7 @@ namespace OblaTo.Hardware
         {
             // Binning is turned off before the window is set. WIDTH runs last, so it sets the
             // final column count and the pixel delay.
-            Comm.Write(4, 13, 0x300);
+            Comm.Write(Constants.MOD_CMOS, 13, 0x300);
             LEFT = Left;
             TOP = Top;
             HEIGHT = Height;
@@ -324,26 +324,26 @@ namespace OblaTo.Hardware
         public bool STROBE_EN
         {
             // This is a read-modify-write on bit 0 of the CSR, so the other CSR bits are kept.
-            set { int CSR = Comm.Read(2, EB_CSR); if (value) { Comm.Write(2, EB_CSR, CSR | 1); } else { Comm.Write(2, EB_CSR, CSR & 0xFFFE); } }
+            set { int CSR = Comm.Read(Constants.MOD_HW, EB_CSR); if (value) { Comm.Write(Constants.MOD_HW, EB_CSR, CSR | 1); } else { Comm.Write(Constants.MOD_HW, EB_CSR, CSR & 0xFFFE); } }
             get
             {
-                int TrigCSR = Comm.Read(2, EB_CSR);
+                int TrigCSR = Comm.Read(Constants.MOD_HW, EB_CSR);
                 if ((TrigCSR & 1) == 0) { return false; }
                 else { return true; }
             }
         }
         public int STROBELENGTH
         {
-            set { Comm.Write(2, EB_SLPW, value); }
-            get { return Comm.Read(2, EB_SLPW); }
+            set { Comm.Write(Constants.MOD_HW, EB_SLPW, value); }
+            get { return Comm.Read(Constants.MOD_HW, EB_SLPW); }
         }
         public bool STROBEPULSED
         {
             // This is a read-modify-write on bit 1 of the CSR, so the other CSR bits are kept.
-            set { int CSR = Comm.Read(2, EB_CSR); if (value) { Comm.Write(2, EB_CSR, CSR | 2); } else { Comm.Write(2, EB_CSR, CSR & 0xFFFD); } }
+            set { int CSR = Comm.Read(Constants.MOD_HW, EB_CSR); if (value) { Comm.Write(Constants.MOD_HW, EB_CSR, CSR | 2); } else { Comm.Write(Constants.MOD_HW, EB_CSR, CSR & 0xFFFD); } }
             get
             {
-                int TrigCSR = Comm.Read(2, EB_CSR);
+                int TrigCSR = Comm.Read(Constants.MOD_HW, EB_CSR);
                 if ((TrigCSR & 2) == 0) { return false; }
                 else { return true; }
             }
@@ -360,9 +360,9 @@ namespace OblaTo.Hardware
             int len = 30;
 
             // Get and disable Knowledge AutoUpdate, is it's on
-            AutoUpdateState = Comm.Read(1, 28);
+            AutoUpdateState = Comm.Read(Constants.MOD_CM, Constants.CM_RSR);
             // Auto-update is held off while the registers are read and restored at the end.
-            Comm.Write(1, 28, 0);
+            Comm.Write(Constants.MOD_CM, Constants.CM_RSR, 0);
 
             for (idx = 0; idx < len; idx++)
             {
@@ -370,38 +370,38 @@ namespace OblaTo.Hardware
                 {
                     case 0: module = 10; register = 161; break;
 
-                    case 1: module = 4; register = 13; break;
-                    case 2: module = 4; register = 1; break;
-                    case 3: module = 4; register = 2; break;
-                    case 4: module = 4; register = 4; break;
-                    case 5: module = 4; register = 3; break;
-                    case 6: module = 4; register = 53; break; 
-                    case 7: module = 4; register = 11; break;
-                    case 8: module = 4; register = 7; break;
-                    case 9: module = 4; register = 175; break;
+                    case 1: module = Constants.MOD_CMOS; register = 13; break;
+                    case 2: module = Constants.MOD_CMOS; register = Constants.MI_LEFT; break;
+                    case 3: module = Constants.MOD_CMOS; register = Constants.MI_TOP; break;
+                    case 4: module = Constants.MOD_CMOS; register = Constants.MI_WIDTH; break;
+                    case 5: module = Constants.MOD_CMOS; register = Constants.MI_HEIGHT; break;
+                    case 6: module = Constants.MOD_CMOS; register = Constants.MI_GAIN; break; 
+                    case 7: module = Constants.MOD_CMOS; register = Constants.MI_SHUTTER; break;
+                    case 8: module = Constants.MOD_CMOS; register = Constants.MI_TRIGGER; break;
+                    case 9: module = Constants.MOD_CMOS; register = Constants.MI_AGC; break;
 
-                    case 10: module = 2; register = 33; break;
-                    case 11: module = 2; register = 32; break; 
-                    case 12: module = 2; register = 37; break;
+                    case 10: module = Constants.MOD_HW; register = 33; break;
+                    case 11: module = Constants.MOD_HW; register = EB_CSR; break; 
+                    case 12: module = Constants.MOD_HW; register = EB_SLPW; break;
 
-                    case 13: module = 1; register = 17; break;
-                    case 14: module = 1; register = 18; break;
-                    case 15: module = 1; register = 19; break;
-                    case 16: module = 1; register = 20; break;
-                    case 17: module = 1; register = 21; break;
-                    case 18: module = 1; register = 22; break;
+                    case 13: module = Constants.MOD_CM; register = Constants.CM_LEFT; break;
+                    case 14: module = Constants.MOD_CM; register = Constants.CM_TOP; break;
+                    case 15: module = Constants.MOD_CM; register = Constants.CM_NWIDTH; break;
+                    case 16: module = Constants.MOD_CM; register = Constants.CM_NHEIGHT; break;
+                    case 17: module = Constants.MOD_CM; register = Constants.CM_BWIDTH; break;
+                    case 18: module = Constants.MOD_CM; register = Constants.CM_BHEIGHT; break;
 
-                    case 19: module = 6; register = 97; break;
-                    case 20: module = 6; register = 98; break;
-                    case 21: module = 6; register = 102; break;
-                    case 22: module = 6; register = 103; break;
-                    case 23: module = 6; register = 104; break;
-                    case 24: module = 6; register = 105; break;
-                    case 25: module = 6; register = 115; break;
-                    case 26: module = 6; register = 116; break;
-                    case 27: module = 6; register = 117; break;
-                    case 28: module = 6; register = 119; break;
-                    case 29: module = 6; register = 121; break;
+                    case 19: module = Constants.MOD_CS; register = Constants.CS_RLEFT; break;
+                    case 20: module = Constants.MOD_CS; register = Constants.CS_RTOP; break;
+                    case 21: module = Constants.MOD_CS; register = Constants.CS_ALEFT; break;
+                    case 22: module = Constants.MOD_CS; register = Constants.CS_ATOP; break;
+                    case 23: module = Constants.MOD_CS; register = Constants.CS_AWIDTH; break;
+                    case 24: module = Constants.MOD_CS; register = Constants.CS_AHEIGHT; break;
+                    case 25: module = Constants.MOD_CS; register = Constants.CS_STEPX; break;
+                    case 26: module = Constants.MOD_CS; register = Constants.CS_STEPY; break;
+                    case 27: module = Constants.MOD_CS; register = Constants.CS_RSR; break;
+                    case 28: module = Constants.MOD_CS; register = 119; break;
+                    case 29: module = Constants.MOD_CS; register = 121; break;
                 }
 
                 // Record 0 is a fixed value and is not read back from the board.
@@ -414,8 +414,8 @@ namespace OblaTo.Hardware
             }
 
             // Put "Knowledge AutoUpdate" on the end for restore to happen last
-            Settings[idx * 4] = 1;
-            Settings[idx * 4 + 1] = 28;
+            Settings[idx * 4] = Constants.MOD_CM;
+            Settings[idx * 4 + 1] = Constants.CM_RSR;
             Settings[idx * 4 + 2] = (byte)((AutoUpdateState & 0xFF00) >> 8);
             Settings[idx * 4 + 3] = (byte)(AutoUpdateState & 0xFF);
 
@@ -423,13 +423,13 @@ namespace OblaTo.Hardware
             Settings[idx * 4 + 4] = 0xFF;
 
             // Restore Knowledge AutoUpdate state is was modified
-            Comm.Write(1, 28, AutoUpdateState);
+            Comm.Write(Constants.MOD_CM, Constants.CM_RSR, AutoUpdateState);
         }
 
         public void LoadProjectFromFlash()
         {
             // Writes 0 to register 55 of module 3. The value written is ignored by the board.
-            Comm.Write(3, 55, 0); // PageID is ignored
+            Comm.Write(Constants.MOD_FLASH, 55, 0); // PageID is ignored
         }
 
         /// <summary>
@@ -441,7 +441,7 @@ namespace OblaTo.Hardware
             byte[] us = new byte[2];
             int kCnt;
 
-            kCnt = Comm.Read(1, 15);
+            kCnt = Comm.Read(Constants.MOD_CM, Constants.CM_NCOUNT);
 
             // Write Signature
             us[0] = 0x52; //'R'
@@ -451,9 +451,9 @@ namespace OblaTo.Hardware
             if (kCnt == 0) { us[1] = 0x63; } // EMPTY <== Write Rc to signify Empty Knowledge
             // Each page is written in the same order: select the page in register 51, load the
             // data at 0x3000034, then write register 48.
-            Comm.Write(3, 51, 0);
+            Comm.Write(Constants.MOD_FLASH, 51, 0);
             Comm.Write_Memory(0x3000034, 2, us);
-            Comm.Write(3, 48, 0);
+            Comm.Write(Constants.MOD_FLASH, 48, 0);
 
             // Write Knowledge
             KnowledgeToFlash(1);
@@ -464,10 +464,10 @@ namespace OblaTo.Hardware
 
         private void SettingsToFlash(int PageID)
         {
-            Comm.Write(3, 51, PageID);
+            Comm.Write(Constants.MOD_FLASH, 51, PageID);
             ReadSettings();
             Comm.Write_Memory(0x3000034, Settings.Length, Settings);
-            Comm.Write(3, 48, 0);
+            Comm.Write(Constants.MOD_FLASH, 48, 0);
         }
 
         private void KnowledgeToFlash(int PageID)
@@ -477,27 +477,27 @@ namespace OblaTo.Hardware
             // 2-byte end marker.
             Byte[] WriteBuffer = new Byte[264];
 
-            jCnt = Comm.Read(1, 15);
+            jCnt = Comm.Read(Constants.MOD_CM, Constants.CM_NCOUNT);
 
             // Set Migrate Mode and Start at KN0
-            Comm.Write(1, 13, 0x10);
+            Comm.Write(Constants.MOD_CM, Constants.CM_NSR, Dalnezo.DalneZo.NSR_RST_INF_CNT);
             // In migrate mode each read of register 1 steps through the components of one entry,
             // so the loop must read all 256 of them in order.
-            Comm.Write(1, 12, 0);
+            Comm.Write(Constants.MOD_CM, Constants.CM_RESETCHAIN, 0);
 
             for (int j = 0; j < jCnt; j++)
             {
-                for (i = 0; i < 256; i++) { WriteBuffer[i] = (Byte)Comm.Read(1, 1); }
+                for (i = 0; i < 256; i++) { WriteBuffer[i] = (Byte)Comm.Read(Constants.MOD_CM, Constants.CM_COMP); }
 
-                saveData = Comm.Read(1, 0);
+                saveData = Comm.Read(Constants.MOD_CM, Constants.CM_NCR);
                 WriteBuffer[i] = (Byte)((saveData & 0xFF00) >> 8);
                 WriteBuffer[i + 1] = (Byte)(saveData & 0xFF);
                 i += 2;
-                saveData = Comm.Read(1, 5);
+                saveData = Comm.Read(Constants.MOD_CM, Constants.CM_AIF);
                 WriteBuffer[i] = (Byte)((saveData & 0xFF00) >> 8);
                 WriteBuffer[i + 1] = (Byte)(saveData & 0xFF);
                 i += 2;
-                saveData = Comm.Read(1, 4);
+                saveData = Comm.Read(Constants.MOD_CM, Constants.CM_CAT);
                 WriteBuffer[i] = (Byte)((saveData & 0xFF00) >> 8);
                 WriteBuffer[i + 1] = (Byte)(saveData & 0xFF);
                 i += 2;
@@ -514,13 +514,13 @@ namespace OblaTo.Hardware
                     WriteBuffer[i + 1] = 0;
                 }
 
-                Comm.Write(3, 51, PageID + j);
+                Comm.Write(Constants.MOD_FLASH, 51, PageID + j);
                 Comm.Write_Memory(0x3000034, 264, WriteBuffer);
-                Comm.Write(3, 48, 0);
+                Comm.Write(Constants.MOD_FLASH, 48, 0);
             }
 
             // Turn Migrate Mode back off
-            Comm.Write(1, 13, 0);
+            Comm.Write(Constants.MOD_CM, Constants.CM_NSR, 0);
         }
     }
 }
