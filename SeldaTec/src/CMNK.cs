@@ -84,8 +84,7 @@ namespace SeldaTec {
         public string Version
         {
             get {
-                System.Version ver = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-                return ver.ToString();
+                return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }           
         }
 
@@ -405,22 +404,22 @@ namespace SeldaTec {
                 // every context. gcr is also used as the context of newly learned neurons.
                 if (Neurons[n].Context == gcr || gcr == 0)
                 {
-                    int tmp = 0;
+                    int diff;
                     if (Value > Neurons[n].Vector[CompIndex])
-                        tmp = Value - Neurons[n].Vector[CompIndex];
+                        diff = Value - Neurons[n].Vector[CompIndex];
                     else
-                        tmp = Neurons[n].Vector[CompIndex] - Value;
+                        diff = Neurons[n].Vector[CompIndex] - Value;
                     // With the NORM bit set in the context register, distance is the largest
                     // per-component difference; otherwise it is the sum of absolute differences.
                     // For example, with differences 3 and 5 the two modes give 5 and 8.
                     if ((gcr & NORM) != 0)
                     {
-                        if (tmp > Neurons[n].Distance)
-                            Neurons[n].Distance = tmp;
+                        if (diff > Neurons[n].Distance)
+                            Neurons[n].Distance = diff;
                     }
                     else
                     {
-                        Neurons[n].Distance = Neurons[n].Distance + tmp;
+                        Neurons[n].Distance = Neurons[n].Distance + diff;
                     }
                 }
             }
@@ -465,7 +464,7 @@ namespace SeldaTec {
 
         private int ReadDist()
         {
-            int index = 0;
+            int index;
             FiringN.Clear();
             for (index = 0; index < _neuronsCommitted; index++)
             {
@@ -525,7 +524,7 @@ namespace SeldaTec {
 
         private void WriteCat(int Category)
         {
-            int index = 0;
+            int index;
             for (index = 0; index < _neuronsCommitted; index++)
             {
                 // Bit 0x8000 flags a degenerated neuron, so it is masked off before comparing with
