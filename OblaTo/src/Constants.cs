@@ -1,6 +1,3 @@
-using System.Windows.Forms;
-using OblaTo;
-using FTD2XX_NET;
 namespace OblaTo
 {
 	public class Constants

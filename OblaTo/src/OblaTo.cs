@@ -1,8 +1,3 @@
-using System;
-
-using OblaTo.Dalnezo;
-using SeldaTec;
-
 namespace OblaTo
 {
     #region Enum Definitions

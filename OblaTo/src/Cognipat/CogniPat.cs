@@ -1,11 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Reflection;
-using OblaTo;
 using OblaTo.Dalnezo;
-using FTD2XX_NET;
 namespace OblaTo.Cognipat
 {
     /// <summary>
@@ -58,8 +55,7 @@ namespace OblaTo.Cognipat
             get
             {
                 // Reports the version of the assembly holding this code, not of the device.
-                Version version = Assembly.GetExecutingAssembly().GetName().Version;
-                return version.ToString();
+                return Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
         }
 
@@ -193,7 +189,6 @@ namespace OblaTo.Cognipat
 			int NCOUNT_END;
 			int NCOUNT_NEW;
 			int NCOUNT_OLD;
-            int DIST;
 			int Learned=0;
 			int LearnCount=0;
 
@@ -279,7 +274,7 @@ namespace OblaTo.Cognipat
 							// stay together.
 							for (int ii = 0; ii < NCOUNT_NEW - 1; ii++)
 							{
-                                DIST = DalneZo.CAT;
+                                int cat = DalneZo.CAT;
 							}
 							LearningDetails[LearningDetails.Count - 1].newAIF = DalneZo.AIF;
 							DalneZo.NSR = 0;
@@ -290,7 +285,7 @@ namespace OblaTo.Cognipat
 				}
 				NCOUNT_END = DalneZo.NCOUNT;
 				j++;
-			} while (!(NCOUNT_BEGIN == NCOUNT_END) & Iteratif & (j < 10));
+			} while (NCOUNT_BEGIN != NCOUNT_END & Iteratif & (j < 10));
 		}
 
 		public void Learn(bool ResetBeforeLearning, bool Iteratif)
@@ -332,8 +327,8 @@ namespace OblaTo.Cognipat
 				return;
 
 			//-- Create the grahic container
-			picX = (int)Pict.Width;
-			picY = (int)Pict.Height;
+			picX = Pict.Width;
+			picY = Pict.Height;
 			picBitmap = (Bitmap)Pict.Image;
 			if (picBitmap == null)
 			{
@@ -342,13 +337,13 @@ namespace OblaTo.Cognipat
 			picGraphics = Graphics.FromImage(picBitmap);
 
 			//-- Get the plotting scale
-			learnedpatternnumber = (int)LearningCurve[LearningCurve.Count - 1].LearnedVectors;
+			learnedpatternnumber = LearningCurve[LearningCurve.Count - 1].LearnedVectors;
 			neurons = DalneZo.NCOUNT;
 			// X spans the number of presentations at the last commit. Y spans the current NCOUNT.
 			// For example, 200 presentations on a 400 px width give 2 px each. A count of 0 would
 			// divide by zero.
-			scaleX = (float)picX / (float)learnedpatternnumber;
-			scaleY = (float)(picY - 2) / (float)neurons;
+			scaleX = (float)picX / learnedpatternnumber;
+			scaleY = (float)(picY - 2) / neurons;
 
 			//-- Create drawing tools
 			pendingBrush = new SolidBrush(Color);
@@ -375,16 +370,16 @@ namespace OblaTo.Cognipat
 				if (iterationnumber != previterationnumber)
 				{
 					picGraphics.DrawLine(beginIterationpen, curX, 0, curX, picY);
-					using (Font font = new Font("Arial", (float)8.0))
+					using (Font font = new Font("Arial", 8f))
 					using (SolidBrush gray = new SolidBrush(Color.Gray))
-						picGraphics.DrawString("iter" + iterationnumber.ToString(), font, gray, (float)(curX + 1), (float)1.0);
+						picGraphics.DrawString("iter" + iterationnumber.ToString(), font, gray, curX + 1, 1f);
 					 
 				}
 				previterationnumber = iterationnumber;
 			}
-			using (Font font = new Font("Arial", (float)8.0))
+			using (Font font = new Font("Arial", 8f))
 			using (SolidBrush white = new SolidBrush(Color.White))
-				picGraphics.DrawString("Learning Curve", font, white, (float)(picX / 2), (float)(picY - 15));
+				picGraphics.DrawString("Learning Curve", font, white, picX / 2, picY - 15);
 			picGraphics.Dispose();
 			pendingBrush.Dispose();
 			commitedPen.Dispose();
@@ -478,7 +473,7 @@ namespace OblaTo.Cognipat
 						}
 					}
 					level++;
-				} while (!(DIST == 65535) & ((level < ResponseLevel) | (ResponseLevel == 0)));
+				} while (DIST != 65535 & ((level < ResponseLevel) | (ResponseLevel == 0)));
 			}
 			DalneZo.NSR = 0;
 		}
@@ -551,7 +546,7 @@ namespace OblaTo.Cognipat
 				{
                     Maxcategory = cat;
 				}
-			} while (!( cat == 0));
+			} while (cat != 0);
 			DalneZo.NSR = s;
 
 			Histogram = new int[Maxcategory + 1];
@@ -606,8 +601,7 @@ namespace OblaTo.Cognipat
 
 		public void SurveyCatBestMatch(byte Context, out int[] Histogram, out int TotalRecognized, out int Identified_Correct, out int Identified_Incorrect, out int Uncertain_Correct, out int Uncertain_Incorrect, out int Unknown_Incorrect)
 		{
-			// This placeholder is replaced by the call below.
-			int[,] AccuracyPerStatus = new int[1, 1];
+			int[,] AccuracyPerStatus;
 
 			SurveyCatBestMatch(Context, out Histogram, out AccuracyPerStatus);
 
@@ -662,8 +656,8 @@ namespace OblaTo.Cognipat
 
 		private void SurveyOutputs(out int[,] RecoStatusPerContext, out int[,] AccuracyPerContext)
 		{
-			int[,] pieceOfRubbish;
-			SurveyOutputs(out RecoStatusPerContext, out AccuracyPerContext, out pieceOfRubbish);
+			int[,] TopCategoryPerContext;
+			SurveyOutputs(out RecoStatusPerContext, out AccuracyPerContext, out TopCategoryPerContext);
 		}
 
 		private void SurveyOutputs(out int[,] RecoStatusPerContext, out int[,] AccuracyPerContext, out int[,] TopCategoryPerContext)
@@ -851,7 +845,7 @@ namespace OblaTo.Cognipat
 		/// Bisects MINIF between 0 and Maxif until the number of new categories reaches QuantaNbr,
 		/// relearning from scratch each round. It returns the count from the last round.
 		/// </summary>
-		private void Quantize_1(int Maxif, ref int QuantaNbr)
+		private void QuantizeByBisection(int Maxif, ref int QuantaNbr)
 		{
 			int dist;
 			int cat;
@@ -940,7 +934,7 @@ namespace OblaTo.Cognipat
 
 				nbrIteration++;
 
-			} while (!((currentIF <= minif + 1)));
+			} while (currentIF > minif + 1);
 
 			QuantaNbr = lastCategory;
 

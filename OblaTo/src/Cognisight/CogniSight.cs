@@ -1,10 +1,8 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Xml;
-using System.Windows.Forms;
 using OblaTo.Dalnezo;
 using OblaTo.Hardware;
 using OblaTo.Registers;
@@ -153,8 +151,7 @@ namespace OblaTo.Cognisight
 
         public CogniSight(Platforms platform)
         {
-            int deviceId = 0;
-            Initialize(platform, deviceId);
+            Initialize(platform, 0);
         }
 
         public CogniSight(Platforms platform, int deviceId)
@@ -212,8 +209,7 @@ namespace OblaTo.Cognisight
         {
             get
             {
-                System.Version vs = Assembly.GetExecutingAssembly().GetName().Version;
-                return vs.ToString();
+                return Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
         }
 
@@ -906,7 +902,7 @@ namespace OblaTo.Cognisight
                     {
                         return;
                     }
-                    byte[] vector = new byte[MAXCOMP];
+                    byte[] vector;
                     // The simulation emulates three commands: 2 recognize, 4 learn, 8 search.
                     // Other values are ignored, and CSR is reset to 0 after each one.
                     if (value == DalneZo.REG_CSR_RECOGNIZE) //RECOGNIZE ROI
@@ -1138,7 +1134,7 @@ namespace OblaTo.Cognisight
                 Width = Width - rem;  //Force the value of Width to be an even numnber
             }
 
-            byte[] pixels = new byte[1];
+            byte[] pixels;
             ReadPixels(Left, Top, Width, Height, out pixels);
 
             Bitmap = display.BufferToBitmap(pixels, _colorSeries, Width, Height, 1);
@@ -1146,7 +1142,7 @@ namespace OblaTo.Cognisight
 
         public Bitmap ReadImageBuffer()
         {
-            Bitmap Bitmap = new Bitmap(10, 10);
+            Bitmap Bitmap;
             if (_platform == Platforms.V1KU_board)
             {
                 _fwidth = Comm.Read(Constants.MOD_CS, Constants.CS_FWIDTH);
@@ -1170,7 +1166,7 @@ namespace OblaTo.Cognisight
 
             if (_platform == Platforms.V1KU_board | _platform == Platforms.CBX_board)
             {
-                byte[] Tmp = new byte[vectorsize * 2];
+                byte[] Tmp;
 
                 // The counter reset is set around the block read of the vector memory, then
                 // cleared. NSR is left at 0 afterwards whatever it held before.
@@ -1194,21 +1190,21 @@ namespace OblaTo.Cognisight
 
         public void ReadFeatVector(out Bitmap Plot1D)
         {
-            byte[] Vector = new byte[0];
+            byte[] Vector;
             ReadFeatVector(out Vector);
             Plot1D = PlotVector(Vector, PlotStyle.Histogram);
         }
 
         public void ReadFeatVector(out Bitmap Image2D, int Zoom2D)
         {
-            byte[] Vector = new byte[0];
+            byte[] Vector;
             ReadFeatVector(out Vector);
 
             if (_rfeat == FET.SpiralBW | _rfeat == FET.SpiralBayer | _rfeat == FET.CompositeBW)
             {
                 Image2D = PlotVector(Vector, PlotStyle.Histogram);
             }
-            else if (_rfeat == FET.SubSampleBayer & !(_bwidth * _bheight == 1))
+            else if (_rfeat == FET.SubSampleBayer & _bwidth * _bheight != 1)
             {
                 Image2D = PlotVector(Vector, PlotStyle.Histogram);
             }
@@ -1220,7 +1216,7 @@ namespace OblaTo.Cognisight
 
         public void ReadFeatVector(out Bitmap Plot1D, out Bitmap Image2D, int Zoom2D)
         {
-            byte[] Vector = new byte[0];
+            byte[] Vector;
 
             ReadFeatVector(out Vector);
 
@@ -1264,20 +1260,20 @@ namespace OblaTo.Cognisight
 
         public void ReadModel(int NeuronID, out Bitmap Plot1D)
         {
-            byte[] Vector = new byte[MAXCOMP];
+            byte[] Vector;
             ReadModel(NeuronID, out Vector);
             Plot1D = PlotVector(Vector, PlotStyle.Histogram);
         }
 
         public void ReadModel(int NeuronID, out Bitmap Image2D, int Zoom2D)
         {
-            byte[] Vector = new byte[MAXCOMP];
+            byte[] Vector;
             ReadModel(NeuronID, out Vector);
             if (_rfeat == FET.SpiralBW | _rfeat == FET.SpiralBayer)
             {
                  Image2D = PlotVector(Vector, PlotStyle.Histogram);
             }
-            else if (_rfeat == FET.SubSampleBayer & !(_bwidth * _bheight == 1))
+            else if (_rfeat == FET.SubSampleBayer & _bwidth * _bheight != 1)
             {
                 Image2D = PlotVector(Vector, PlotStyle.Histogram);
             }
@@ -1289,7 +1285,7 @@ namespace OblaTo.Cognisight
 
         public void ReadModel(int NeuronID, out Bitmap Plot1D, out Bitmap Image2D, int Zoom2D)
         {
-            byte[] Vector = new byte[MAXCOMP];
+            byte[] Vector;
             ReadModel(NeuronID, out Vector);
             Plot1D = PlotVector(Vector, PlotStyle.Histogram);
             Image2D = new Bitmap(1, 1);
@@ -1440,7 +1436,7 @@ namespace OblaTo.Cognisight
                     // The block side is the square root of pixels per component, truncated. For
                     // example, 340x220 gives sqrt(74800)/16 = 17, a 20x12 grid, which is 240
                     // components.
-                    Wblock = (int)(Math.Sqrt((double)(Width * Height)) / Math.Sqrt((double)MAXCOMP));
+                    Wblock = (int)(Math.Sqrt(Width * Height) / Math.Sqrt(MAXCOMP));
                 }
                 Hblock = Wblock;
                 int vectorsize = (Width / Wblock) * (Height / Hblock);
@@ -1579,7 +1575,7 @@ namespace OblaTo.Cognisight
 
                     Rectangle ROI = new Rectangle(ROILEFT, ROITOP, ROIWIDTH, ROIHEIGHT);
                     Bitmap SavBitmap = _bitmap;
-                    Bitmap ROIBitmap = (Bitmap)_bitmap.Clone(ROI, _bitmap.PixelFormat);
+                    Bitmap ROIBitmap = _bitmap.Clone(ROI, _bitmap.PixelFormat);
                     // The cropped region becomes the whole bitmap, so the region origin is moved
                     // to 0,0 for the four rotations and restored afterwards.
                     ROILEFT = 0;
@@ -1612,10 +1608,8 @@ namespace OblaTo.Cognisight
         #region Uncertain Learning
         public void LearnROI(int Category, int DistanceToBackground)
         {
-            int X = 0;
-            int Y = 0;
-            X = ROILEFT;
-            Y = ROITOP;
+            int X = ROILEFT;
+            int Y = ROITOP;
             //Now learn
             CATL = Category;
             CSR = ControlRegisters.LEARN;
@@ -2572,13 +2566,13 @@ namespace OblaTo.Cognisight
                     // were already clustered by distance.
                     if (i != j && Centroids[i].Category == Centroids[j].Category && Centroids[i].Category != -1 && (((Centroids[i].Y & 0xff00) >> 8) * q_nbr + ((Centroids[i].X & 0xff00) >> 8) != ((Centroids[j].Y & 0xff00) >> 8) * q_nbr + ((Centroids[j].X & 0xff00) >> 8)))
                     {
-                        double pow1 = Math.Pow((double)(Centroids[j].X - Centroids[i].X), 2);
-                        double pow2 = Math.Pow((double)(Centroids[j].Y - Centroids[i].Y), 2);
+                        double pow1 = Math.Pow(Centroids[j].X - Centroids[i].X, 2);
+                        double pow2 = Math.Pow(Centroids[j].Y - Centroids[i].Y, 2);
                         int distance = (int)Math.Sqrt(pow1 + pow2);
                         if (distance < maxradius)
                         {
-                            int restax = Centroids[i].Left + Centroids[i].Width;
-                            int restay = Centroids[i].Top + Centroids[i].Height;
+                            int right = Centroids[i].Left + Centroids[i].Width;
+                            int bottom = Centroids[i].Top + Centroids[i].Height;
                             // Merging keeps centroid i at the midpoint of the two and the union of
                             // their boxes. Centroid j is marked with category -1, which no
                             // category takes, for removal.
@@ -2586,8 +2580,8 @@ namespace OblaTo.Cognisight
                             Centroids[i].Y = (Centroids[i].Y + Centroids[j].Y) / 2;
                             Centroids[i].Left = Math.Min(Centroids[i].Left, Centroids[j].Left);
                             Centroids[i].Top = Math.Min(Centroids[i].Top, Centroids[j].Top);
-                            Centroids[i].Width = Math.Max(restax, Centroids[j].Left + Centroids[j].Width) - Centroids[i].Left;
-                            Centroids[i].Height = Math.Max(restay, Centroids[j].Top + Centroids[j].Height) - Centroids[i].Top;
+                            Centroids[i].Width = Math.Max(right, Centroids[j].Left + Centroids[j].Width) - Centroids[i].Left;
+                            Centroids[i].Height = Math.Max(bottom, Centroids[j].Top + Centroids[j].Height) - Centroids[i].Top;
 
                             Centroids[j].Category = -1;
                         }
@@ -2608,7 +2602,7 @@ namespace OblaTo.Cognisight
             {
                 AssignClusterToVObjects_RBF(radius);
             }
-            List<VOBJECT> Centroids = new List<VOBJECT>();
+            List<VOBJECT> Centroids;
             BuildClusterObjects(out Centroids);
             // The radius grows by MinRadius on each pass, and the centroids of one pass are
             // re-clustered as objects in the next. This stops when a pass no longer reduces the
@@ -2682,8 +2676,6 @@ namespace OblaTo.Cognisight
         public string ToXml(VOBJECT vo)
         {
             XmlDocument xmlDoc = new XmlDocument();
-
-            xmlDoc = new XmlDocument();
             XmlElement root = xmlDoc.CreateElement("root");
             xmlDoc.AppendChild(root);
             
@@ -2902,7 +2894,7 @@ namespace OblaTo.Cognisight
             // order LoadProject restores it.
             int NeuronCount = DalneZo.NCOUNT;
             byte[] neuron = new byte[264];
-            byte[] Tmp = new byte[512];
+            byte[] Tmp;
             DalneZo.NSR = DalneZo.NSR_RST_INF_CNT;
             DalneZo.RESETCHAIN = 0;
 
@@ -3310,14 +3302,12 @@ namespace OblaTo.Cognisight
             int count = _bwidth * _bheight;
             FeatureVector = new Byte[_hb * _vb];
 
-            // Despite the names, ymin is the pixel width of the block grid and xmin its pixel
-            // height.
-            int ymin = _hb * _bwidth;
-            int xmin = _vb * _bheight;
+            int gridWidth = _hb * _bwidth;
+            int gridHeight = _vb * _bheight;
 
-            for (int j = 0; j < xmin; j += _bheight)
+            for (int j = 0; j < gridHeight; j += _bheight)
             {
-                for (int i = 0; i < ymin; i += _bwidth)
+                for (int i = 0; i < gridWidth; i += _bwidth)
                 {
                     // Calculate the average value of a block. each block is made of "count" merged pixels
                     sum = 0;
@@ -3436,7 +3426,7 @@ namespace OblaTo.Cognisight
             }
             int saveleft = _rleft;
             int savetop = _rtop;
-            Byte[] Vector = new byte[MAXCOMP];
+            Byte[] Vector;
             int ymax = _atop + _aheight - _rheight;
             int xmax = _aleft + _awidth - _rwidth;
             for (int j = _atop; j <= ymax; j+= _stepy)
@@ -3511,7 +3501,7 @@ namespace OblaTo.Cognisight
             bool addHit = false;
             int saveleft = _rleft;
             int savetop = _rtop;
-            Byte[] vector = new byte[MAXCOMP];
+            Byte[] vector;
             int count = 0;
         
             // Positions run up to the last one where the whole region fits inside the search area.
@@ -3572,7 +3562,7 @@ namespace OblaTo.Cognisight
                         O.Width = _rwidth;
                         O.Height = _rheight;
                         // In mode 1, category and distance are left at their defaults.
-                        if (_rsr != 1) //disregard distance when not using CM1K for Recognition or search
+                        if (_rsr != DalneZo.REG_RSR_USEREC1) //disregard distance when not using CM1K for Recognition or search
                         {
                             O.Category = _rcat & 0x7fff; //remove any bit (uncertainty)
                             O.Distance = _rdist;
@@ -3613,14 +3603,14 @@ namespace OblaTo.Cognisight
                         NSR = DalneZo.NSR;
                         if (NSR == DalneZo.NSR_UNKNOWN) //unknown
                         {
-                            switch ((int)CatAllocMode)
+                            switch (CatAllocMode)
                             {
                                 // An unknown position gets a new category: either the next number,
                                 // the contrast of the vector (max-min), or its mean brightness.
-                                case 0: //fixed incremental
+                                case CatAllocationMode.Increment: //fixed incremental
                                     CatAlloc++;
                                     break;
-                                case 1: //based on contrast 
+                                case CatAllocationMode.MaxDelta: //based on contrast 
                                     int minc = 0xffff;
                                     int maxc = 0;
                                     for (int ndx = 0; ndx < Vector.Length; ndx++)
@@ -3636,7 +3626,7 @@ namespace OblaTo.Cognisight
                                     }
                                     CatAlloc = maxc - minc;
                                     break;
-                                case 2: //based on image brightness
+                                case CatAllocationMode.Average: //based on image brightness
                                     int avg = 0;
                                     for (int ndx = 0; ndx < Vector.Length; ndx++)
                                     {
@@ -3690,7 +3680,7 @@ namespace OblaTo.Cognisight
 
         public Bitmap BuildCodeImage (Rectangle R, bool KNNmode)
         {
-            long I = 0;
+            long I;
             SetROS(R);
 
             return BuildCodeImage(KNNmode, out I);
@@ -3698,7 +3688,7 @@ namespace OblaTo.Cognisight
 
         public Bitmap BuildCodeImage(bool KNNmode, out long Error)
         {
-            Byte[,] Neurons = new byte[1, 1];
+            Byte[,] Neurons;
             DalneZo.ReadNeurons(out Neurons);
             Bitmap CodeImage = new Bitmap(_awidth, _aheight, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
             System.Drawing.Imaging.BitmapData CodeImageData = CodeImage.LockBits(new Rectangle(0, 0, CodeImage.Width, CodeImage.Height),

@@ -1,11 +1,8 @@
 using System;
-using System.Linq;
 using System.Reflection;
 using System.IO;
 using SeldaTec;
 using OblaTo.Hardware;
-
-using System.Windows.Forms;
 
 namespace OblaTo.Dalnezo
 {
@@ -153,8 +150,7 @@ namespace OblaTo.Dalnezo
             {
                 // This is the version of the executing assembly, not a revision read from the
                 // chip; RSR reads the chip revision.
-                Version VersionInfo = Assembly.GetExecutingAssembly().GetName().Version;
-                return VersionInfo.ToString();
+                return Assembly.GetExecutingAssembly().GetName().Version.ToString();
             }
         }
         #endregion
@@ -484,11 +480,11 @@ namespace OblaTo.Dalnezo
             // proceed to the clear on all neurons
             // FORGET signal instructs all selected neurons to be completely
             // uncommited and have their maximum influence field reset to default.
-            FORGET = (int)0;
+            FORGET = 0;
             // dedicated all further instruction to only the selected neurons
             NSR = NSR_RST_INF_CNT;
             // reset the chain pointer to the first neuron
-            RESETCHAIN = (int)0;
+            RESETCHAIN = 0;
             // write the test component to provoke their reset
             for (int i = 0; i < MAXCOMP; i++)
             {
@@ -615,9 +611,9 @@ namespace OblaTo.Dalnezo
         public void ReadNeuron(int Index, out byte[] Vector)
         {
             byte Context;
-            int CAt, MinIF, MaxIF;
+            int ActiveIF, MinIF, Category;
             // Reads 256 components and discards context, influence fields and category.
-            ReadNeuron(Index, 256, out Context, out CAt, out MinIF, out MaxIF, out Vector);
+            ReadNeuron(Index, 256, out Context, out ActiveIF, out MinIF, out Category, out Vector);
         }
 
         /// <summary>
@@ -629,8 +625,8 @@ namespace OblaTo.Dalnezo
         public void ReadNeuron(int Index, int Length, out byte[] Vector)
         {
             byte Context;
-            int CAt, MinIF, MaxIF;
-            ReadNeuron(Index, Length, out Context, out CAt, out MinIF, out MaxIF, out Vector);
+            int ActiveIF, MinIF, Category;
+            ReadNeuron(Index, Length, out Context, out ActiveIF, out MinIF, out Category, out Vector);
         }
 
         /// <summary>
@@ -683,7 +679,7 @@ namespace OblaTo.Dalnezo
             if (Length > MAXCOMP) { Length = MAXCOMP; }
             if (_platform == Platforms.V1KU_board || _platform == Platforms.CBX_board)
             {
-                byte[] RdBytes = new byte[Length * 2];
+                byte[] RdBytes;
                 // Each component comes back as a 16-bit word and the low byte sits at the odd
                 // offset; Length 4 reads 8 bytes and keeps bytes 1, 3, 5 and 7.
                 Comm.Read_Memory(0x01000001, (uint)Length * 2, out RdBytes);
@@ -723,12 +719,12 @@ namespace OblaTo.Dalnezo
             // at 259..260, both high byte first. MINIF is not stored.
             int neurons = NCOUNT;
             Neurons = new byte[neurons, MAXCOMP + 5];
-            byte[] vector = new byte[512];
+            byte[] vector;
             int value;
 
             int NSRSave = NSR;
             NSR = NSR_RST_INF_CNT;
-            RESETCHAIN = (int)0x00;
+            RESETCHAIN = 0x00;
 
             for (int j = 0; j < neurons; j++)
             {
@@ -780,11 +776,11 @@ namespace OblaTo.Dalnezo
             Category = new int[neurons];
             Vector = new byte[neurons, MAXCOMP];
 
-            byte[] vector = new byte[512];
+            byte[] vector;
 
             int NSRSave = NSR;
             NSR = NSR_RST_INF_CNT;
-            RESETCHAIN = (int)0x00;
+            RESETCHAIN = 0x00;
 
             for (int j = 0; j < neurons; j++)
             {
@@ -805,11 +801,11 @@ namespace OblaTo.Dalnezo
                         Vector[j, i] = (byte)this.COMP;
                     }
                 }
-                ActiveIF[j] = (int)AIF;
-                MinIF[j] = (int)MINIF;
+                ActiveIF[j] = AIF;
+                MinIF[j] = MINIF;
                 // CAT must remain the last read in each pass, because it moves the chain pointer
                 // to the next neuron.
-                Category[j] = (int)CAT;
+                Category[j] = CAT;
             }
             NSR = NSRSave; // restore
         }
@@ -856,7 +852,7 @@ namespace OblaTo.Dalnezo
             try
             {
                 // Written before FORGET; in simulation the write is ignored.
-                RSR = (int)0x00; // Acknowledge Reset
+                RSR = 0x00; // Acknowledge Reset
 
                 byte[] NwByte = new byte[264]; // 1 Network...
 
@@ -869,7 +865,7 @@ namespace OblaTo.Dalnezo
                 NSR = NSR_RST_INF_CNT;
 
                 // Reset the chain pointer to first selected neuron
-                RESETCHAIN = (int)0x00;
+                RESETCHAIN = 0x00;
 
                 // Write Neurons to DalneZo
                 do
@@ -889,7 +885,7 @@ namespace OblaTo.Dalnezo
                         }
                         // Sends all 256 components as words with a zero high byte, 512 bytes per
                         // neuron.
-                        this.Comm.Write_Memory(0x01000001, (uint)512, NSRByte);
+                        this.Comm.Write_Memory(0x01000001, 512, NSRByte);
                     }
                     else
                     {
@@ -1034,14 +1030,14 @@ namespace OblaTo.Dalnezo
                 NSR = NSR_RST_INF_CNT;
                 // The chain pointer is reset after the mode is set, so the reading starts at the first
                 // neuron.
-                RESETCHAIN = (int)0x00;
+                RESETCHAIN = 0x00;
 
                 // Extract Pattern from DalneZo
                 for (int i = 0; i < NClmn; i++)
                 {
                     int Value = NCR;
                     // Byte 0 is always written as zero, and only the low byte of NCR is kept.
-                    NwByte[0] = (byte)0x00;
+                    NwByte[0] = 0x00;
                     NwByte[1] = (byte)(Value & 0xff);
 
                     if (_platform == Platforms.V1KU_board || _platform == Platforms.CBX_board)

@@ -279,33 +279,33 @@ namespace OblaTo.Dalnezo {
 			txMaxif.Text = Convert.ToString(CM.MAXIF);
 			txGCR.Text = Convert.ToString(CM.GCR);
 			// Get data to display from neuron
-			byte[] Cat = new byte[1]; byte[,] Vec = new byte[1,1]; int[] InfField = new int[1]; int[] Status = new int[1]; int[] MINIF = new int[1];
+			byte[] Context; byte[,] Vec; int[] InfField; int[] Category; int[] MINIF;
 			// This one buffer is refilled for every row. Each bitmap is built from it before the
 			// next row overwrites it. Vec must have at least 256 columns per neuron.
 			byte[] vec = new byte[256];
 			// Read neurons
-			CM.ReadNeurons(out Cat, out InfField, out MINIF, out Status, out Vec);
+			CM.ReadNeurons(out Context, out InfField, out MINIF, out Category, out Vec);
 			// Fill the table, and release the vector images of the rows it held
 			Bitmap[] shown = new Bitmap[KnView.Rows.Count];
 			for(int i=0; i<shown.Length; i++) if(!KnView.Rows[i].IsNewRow) shown[i] = KnView.Rows[i].Cells[1].Value as Bitmap;
 			KnView.Rows.Clear();
 			foreach(Bitmap bmp in shown) if(bmp != null) bmp.Dispose();
-			// The row count comes from Cat alone, so the other arrays must hold at least as many
+			// The row count comes from Context alone, so the other arrays must hold at least as many
 			// entries.
-			for(int i=0; i<Cat.GetLength(0); i++){
+			for(int i=0; i<Context.GetLength(0); i++){
 				KnView.Rows.Add();
 				// Resize the current row
 				KnView.Rows[i].Height = 30;
 				//Column 0 = NSI
 				KnView.Rows[i].Cells[0].Value = Convert.ToString(i+1);
 				// Column 5 = Context value
-				KnView.Rows[i].Cells[5].Value = Convert.ToString(Cat[i]);
+				KnView.Rows[i].Cells[5].Value = Convert.ToString(Context[i]);
 				// Column 3 = AIF
 				KnView.Rows[i].Cells[3].Value = Convert.ToString(InfField[i]);
 				// Column 2 = Category 
-				KnView.Rows[i].Cells[2].Value = Convert.ToString(Status[i]& 0x7fff); //Strip bit 15
-				// Column 4 = Degenerate bit. Degenerate bit is bit 15 in Status register
-				if((Status[i]& 0x8000) != 0)
+				KnView.Rows[i].Cells[2].Value = Convert.ToString(Category[i]& 0x7fff); //Strip bit 15
+				// Column 4 = Degenerate bit. Degenerate bit is bit 15 in the category
+				if((Category[i]& 0x8000) != 0)
 					KnView.Rows[i].Cells[4].Value = CheckState.Checked;
 				// Column 6 = MINIF
 				KnView.Rows[i].Cells[6].Value = Convert.ToString(MINIF[i]);

@@ -1,6 +1,4 @@
 using System;
-using System.Windows.Forms;
-using FTD2XX_NET;
 namespace OblaTo.Dalnezo
 {
     /// <summary>

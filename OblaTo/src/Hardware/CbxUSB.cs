@@ -108,7 +108,7 @@ namespace OblaTo.Hardware
             // are sent; for example 0x12345 goes out as 0x23 0x45.
             byte[] writeData = { 0, 1, 0, 0, 6, 0, 0, 1, 0, 0};
             writeData[1] = (byte)(Module + 128);
-            writeData[4] = (byte)Register;
+            writeData[4] = Register;
             writeData[8] = (byte)((Data & 0xFF00) >> 8);
             writeData[9] = (byte)( Data & 0xFF);
             uint bytesWritten = 0;
@@ -142,7 +142,7 @@ namespace OblaTo.Hardware
             // which marks a read. The reply is 2 bytes, high byte first.
             byte[] readData = { 0, 1, 0, 0, 6, 0, 0, 1 };
             readData[1] = Module;
-            readData[4] = (byte)Register;
+            readData[4] = Register;
             byte[] bytesRead = new byte[2];
             uint bytesWritten = 0;
             uint bytesReadCnt = 0;
@@ -157,7 +157,7 @@ namespace OblaTo.Hardware
                 ftStatus = myFtdi.Write(readData, readData.Length, ref bytesWritten);
                 if (bytesWritten == readData.Length)
                 {
-                    ftStatus = myFtdi.Read(bytesRead, (uint)2, ref bytesReadCnt);
+                    ftStatus = myFtdi.Read(bytesRead, 2, ref bytesReadCnt);
 
                     if (bytesReadCnt != 2)
                     {

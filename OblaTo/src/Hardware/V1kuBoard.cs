@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace OblaTo.Hardware
 {
@@ -242,7 +241,7 @@ namespace OblaTo.Hardware
             // last SetBinning, WIDTH or HEIGHT. One byte is read per pixel.
             Width = Comm.Read(Constants.MOD_CS, Constants.CS_FWIDTH);
             Height = Comm.Read(Constants.MOD_CS, Constants.CS_FHEIGHT);
-            Comm.Read_Memory((long)(0x05000000), (long)(Width * Height), out Buffer);
+            Comm.Read_Memory(0x05000000, Width * Height, out Buffer);
         }
 
         public void ReadPixels(int Left, int Top, int Width, int Height, out Byte[] Buffer)

@@ -1,8 +1,6 @@
 namespace OblaTo.Hardware
 {
 	using System;
-	using System.Windows.Forms;
-	using System.IO.Ports;
 	
 	#region V1kuRs485 driver
 	
@@ -123,7 +121,7 @@ namespace OblaTo.Hardware
 				got += serialPort.Read(out_data,got,2 - got);    //read back 16 bits (2 bytes)
 			
 			// Reply is big-endian: bytes 0x12 0x34 give 0x1234.
-			return (int)((out_data[0]<<8) + out_data[1]);
+			return (out_data[0]<<8) + out_data[1];
 		}
 		
 		#endregion
@@ -144,7 +142,7 @@ namespace OblaTo.Hardware
 			// The top address byte carries 0x80 as a write flag; the read frame leaves it clear.
 			// With Address 0x00123456 the header bytes are 0x80 0x12 0x34 0x56.
 			in_out_data[1] = (byte)((Address & 0xFF000000) >> 24);  //MSB
-			in_out_data[1] += (byte)0x80;
+			in_out_data[1] += 0x80;
 			in_out_data[2] = (byte)((Address & 0xFF0000) >> 16);
 			in_out_data[3] = (byte)((Address & 0xFF00) >> 8);
 			in_out_data[4] = (byte)(Address & 0xFF);

@@ -31,7 +31,7 @@ namespace OblaTo.Hardware
        private List<V1kuUsbDevice> _v1kuUsbDevices = new List<V1kuUsbDevice>();
        private USBDeviceList _usbDevices;
        private CyUSBDevice _activeDev;
-       private bool _debuMode;
+       private bool _debugMode;
        
        private void PnP_Event_Handler(IntPtr pnpEvent, IntPtr hRemovedDevice)
        {

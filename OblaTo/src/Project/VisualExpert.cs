@@ -162,8 +162,6 @@ namespace OblaTo.Project
         public string ToXml()
         {
             XmlDocument xmlVisualExpert = new XmlDocument();
-            // The second assignment replaces the first document, which is never used.
-            xmlVisualExpert = new XmlDocument();
             XmlElement root = xmlVisualExpert.CreateElement("visualExpert");
             xmlVisualExpert.AppendChild(root);
 
@@ -254,7 +252,7 @@ namespace OblaTo.Project
         {
             try
             {
-                if (File.Exists(fileName) == false)
+                if (!File.Exists(fileName))
                 {
                     throw new FileNotFoundException("The file " + fileName + " could not be found.");
                 }
@@ -294,9 +292,9 @@ namespace OblaTo.Project
             // runs and the current settings are kept.
             XmlNodeList nodeVisualExpert = projectDocument.SelectNodes("/visualExpert");
 
-            foreach(XmlNode neuronNode in nodeVisualExpert)
+            foreach(XmlNode visualExpertNode in nodeVisualExpert)
             {
-                VisualExpert visualExpert = new VisualExpert(neuronNode);
+                VisualExpert visualExpert = new VisualExpert(visualExpertNode);
                 
                 _name = visualExpert.Name;
                 _width = visualExpert.Width;

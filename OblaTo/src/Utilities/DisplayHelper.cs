@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Drawing.Imaging;
 using System.Drawing;
 using System.Reflection;
