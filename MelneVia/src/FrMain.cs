@@ -1224,19 +1224,16 @@ namespace MelneVia
                 {                        
                     if (prop.Name.Equals("Horizontal Resolution"))
                     {
-                        object temp = prop.get_Value();
-                        DPI = Convert.ToUInt16(temp);
+                        DPI = Convert.ToUInt16(prop.get_Value());
 
                     }
                     if (prop.Name.Equals("Horizontal Extent"))
                     {
-                        object temp = prop.get_Value();
-                        Width = Convert.ToUInt16(temp);
+                        Width = Convert.ToUInt16(prop.get_Value());
                     }
                     if (prop.Name.Equals("Vertical Extent"))
                     {
-                        object temp = prop.get_Value();
-                        Height = Convert.ToUInt16(temp);
+                        Height = Convert.ToUInt16(prop.get_Value());
                     }
                     
                 }                    
@@ -1291,7 +1288,7 @@ namespace MelneVia
                 return;
             }
 
-            SetScannerProperties(scanInfo[comboDPI.SelectedIndex].dpi, (decimal)scanW, (decimal)scanH);
+            SetScannerProperties(scanInfo[comboDPI.SelectedIndex].dpi, scanW, scanH);
             // WIA collections are 1-based, so Items[1] is the first scan item.
             wiaImage = (WIA.ImageFile)scanner.Items[1].Transfer(WIA.FormatID.wiaFormatJPEG);
 
@@ -1352,7 +1349,7 @@ namespace MelneVia
                 return;
             }
 
-            SetScannerProperties(scanInfo[comboDPI.SelectedIndex].dpi, (decimal)scanW, (decimal)scanH);
+            SetScannerProperties(scanInfo[comboDPI.SelectedIndex].dpi, scanW, scanH);
             wiaImage = (WIA.ImageFile)scanner.Items[1].Transfer(WIA.FormatID.wiaFormatJPEG);
 
             if (wiaImage != null)

@@ -9,7 +9,6 @@ namespace MelneVia
         public OblaTo.Cognisight.CogniSight _cognisight;
         private int w, h, hb, vb;
         private int ncount, DefaultContext;
-        private int MAXCOMP = 256;
 
         public frImageKn()
         {
@@ -37,11 +36,11 @@ namespace MelneVia
             foreach (Bitmap bmp in shown) if (bmp != null) bmp.Dispose();
 
             ncount = _cognisight.DalneZo.NCOUNT;
-            Byte[] cxt = new Byte[ncount];
-            int[] aif = new int[ncount];
-            int[] minf = new int[ncount];
-            int[] cat = new int[ncount];
-            Byte[,] compo = new byte[ncount, MAXCOMP];
+            Byte[] cxt;
+            int[] aif;
+            int[] minf;
+            int[] cat;
+            Byte[,] compo;
             _cognisight.DalneZo.ReadNeurons(out cxt, out aif, out minf, out cat, out compo);
 
             for (int i = 0; i < ncount; i++)
