@@ -64,7 +64,7 @@ namespace OblaTo.Cognisight
         public List<VOBJECT> VObjects = new List<VOBJECT>();
 
         private int _radius;
-        private int q_nbr;
+        private int _tilesAcross;
 
         private SeldaTec.CMNK CMcl = new SeldaTec.CMNK(1);
         private List<VCLUSTER> VOClusters = new List<VCLUSTER>();
@@ -1352,12 +1352,12 @@ namespace OblaTo.Cognisight
 
         public Bitmap PlotVector(byte[] Vector, PlotStyle Style)
         {
-            int[] vvector = new int[Vector.Length];
+            int[] buffer = new int[Vector.Length];
             for (int i = 0; i < Vector.Length; i++)
             {
-                vvector[i] = Vector[i];
+                buffer[i] = Vector[i];
             }
-            return PlotVector(vvector, Style);
+            return PlotVector(buffer, Style);
         }
         
         public void SizeROI_and_Blocks(int Width, int Height, int InternalColumns, int InternalRows)
@@ -2342,12 +2342,12 @@ namespace OblaTo.Cognisight
             CMcl = new SeldaTec.CMNK(VObjects.Count);
             _radius = Radius;
             int rem;
-            // q_nbr is the number of 256-pixel tiles across the bitmap, rounded up. For example, a
+            // The number of 256-pixel tiles across the bitmap, rounded up. For example, a
             // width of 752 gives 3.
-            q_nbr = Math.DivRem(Bitmap.Width, 256, out rem);
+            _tilesAcross = Math.DivRem(Bitmap.Width, 256, out rem);
             if (rem != 0)
             {
-                q_nbr++;
+                _tilesAcross++;
             }
             CMcl.FORGET = 0;
             CMcl.MINIF = Radius;
@@ -2364,7 +2364,7 @@ namespace OblaTo.Cognisight
             foreach (VOBJECT O in VObjects)
             {
                 //GCR address mode
-                CMcl.GCR = (byte)(((O.Y & 0xff00) >> 8) * q_nbr + ((O.X & 0xff00) >> 8) + 1);
+                CMcl.GCR = (byte)(((O.Y & 0xff00) >> 8) * _tilesAcross + ((O.X & 0xff00) >> 8) + 1);
                 //EH1 value = X modulo 256
                 CMcl.COMP = (byte)(O.X & 0xff);
                 //EH2 value = Y modulo 256
@@ -2413,10 +2413,10 @@ namespace OblaTo.Cognisight
             CMcl = new SeldaTec.CMNK(VObjects.Count);
             _radius = Radius;
             int rem;
-            q_nbr = Math.DivRem(Bitmap.Width, 256, out rem);
+            _tilesAcross = Math.DivRem(Bitmap.Width, 256, out rem);
             if (rem != 0)
             {
-                q_nbr++;
+                _tilesAcross++;
             }
             CMcl.FORGET = 0;
             CMcl.NSR = 0x10;
@@ -2425,7 +2425,7 @@ namespace OblaTo.Cognisight
             int i;
             for (i = 0; i < VObjects.Count; i++)
             {
-                CMcl.NCR = (byte)(((VObjects[i].Y & 0xff00) >> 8) * q_nbr + ((VObjects[i].X & 0xff00) >> 8) + 1);
+                CMcl.NCR = (byte)(((VObjects[i].Y & 0xff00) >> 8) * _tilesAcross + ((VObjects[i].X & 0xff00) >> 8) + 1);
                 //EH1 value = X modulo 256
                 CMcl.COMP = (byte)(VObjects[i].X & 0xff);
                 //EH2 value = Y modulo 256
@@ -2448,7 +2448,7 @@ namespace OblaTo.Cognisight
 
             for (i = 0; i < VObjects.Count; i++)
             {
-                CMcl.GCR = (byte)(((VObjects[i].Y & 0xff00) >> 8) * q_nbr + ((VObjects[i].X & 0xff00) >> 8) + 1);
+                CMcl.GCR = (byte)(((VObjects[i].Y & 0xff00) >> 8) * _tilesAcross + ((VObjects[i].X & 0xff00) >> 8) + 1);
                 CMcl.COMP = (byte)(VObjects[i].X & 0xff);
                 CMcl.LCOMP = (byte)(VObjects[i].Y & 0xff);
 
@@ -2564,7 +2564,7 @@ namespace OblaTo.Cognisight
                     // Only centroids of the same category, not yet merged away, that lie in
                     // different 256-pixel tiles are merged here, since objects in the same tile
                     // were already clustered by distance.
-                    if (i != j && Centroids[i].Category == Centroids[j].Category && Centroids[i].Category != -1 && (((Centroids[i].Y & 0xff00) >> 8) * q_nbr + ((Centroids[i].X & 0xff00) >> 8) != ((Centroids[j].Y & 0xff00) >> 8) * q_nbr + ((Centroids[j].X & 0xff00) >> 8)))
+                    if (i != j && Centroids[i].Category == Centroids[j].Category && Centroids[i].Category != -1 && (((Centroids[i].Y & 0xff00) >> 8) * _tilesAcross + ((Centroids[i].X & 0xff00) >> 8) != ((Centroids[j].Y & 0xff00) >> 8) * _tilesAcross + ((Centroids[j].X & 0xff00) >> 8)))
                     {
                         double pow1 = Math.Pow(Centroids[j].X - Centroids[i].X, 2);
                         double pow2 = Math.Pow(Centroids[j].Y - Centroids[i].Y, 2);
@@ -2642,23 +2642,23 @@ namespace OblaTo.Cognisight
             }
             SeldaTec.CMNK cm = new SeldaTec.CMNK(VObjects.Count + 1);
             int rem;
-            q_nbr = Math.DivRem(Bitmap.Width, 256, out rem);
+            _tilesAcross = Math.DivRem(Bitmap.Width, 256, out rem);
             if (rem != 0)
             {
-                q_nbr++;
+                _tilesAcross++;
             }
             cm.NSR = 0x10;
             int i;
             for (i = 0; i < VObjects.Count; i++)
             {
                 // The tile is computed the same way as in the cluster methods, by dividing by 256.
-                cm.NCR = (byte)(VObjects[i].Y / 256 * q_nbr + VObjects[i].X / 256 + 1);
+                cm.NCR = (byte)(VObjects[i].Y / 256 * _tilesAcross + VObjects[i].X / 256 + 1);
                 cm.COMP = (byte)(VObjects[i].X & 0xff);
                 cm.COMP = (byte)(VObjects[i].Y & 0xff);
                 cm.CAT = i + 1;
             }
             cm.NSR = SeldaTec.CMNK.REG_NSR_KNN;
-            cm.GCR = (byte)(Y / 256 * q_nbr + X / 256 + 1);
+            cm.GCR = (byte)(Y / 256 * _tilesAcross + X / 256 + 1);
             cm.COMP = (byte)(X & 0xff);
             cm.LCOMP = (byte)(Y & 0xff);
             int distance = cm.DIST;
