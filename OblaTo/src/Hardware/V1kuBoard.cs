@@ -251,7 +251,7 @@ namespace OblaTo.Hardware
             else
             {
                 Buffer = new Byte[Width * Height];
-                Byte[] rowBuffer = new Byte[Width];
+                Byte[] rowBuffer;
                 int ImageWidth = Comm.Read(Constants.MOD_CS, Constants.CS_FWIDTH);
                 long memAddr;
                 for (int i = 0; i < Height; i++)
