@@ -3336,7 +3336,7 @@ namespace OblaTo.Cognisight
         {
             int dw = 1;
             int min = Math.Min(_rwidth, _rheight);
-            int MaxSize = Math.Min(256, min * min);
+            int MaxSize = Math.Min(MAXCOMP, min * min);
             FeatureVector = new byte[MaxSize];
             // The spiral starts at the centre pixel and walks runs of growing length, alternating
             // direction. It stops after min(256, side squared) samples.

@@ -613,7 +613,7 @@ namespace OblaTo.Dalnezo
             byte Context;
             int ActiveIF, MinIF, Category;
             // Reads 256 components and discards context, influence fields and category.
-            ReadNeuron(Index, 256, out Context, out ActiveIF, out MinIF, out Category, out Vector);
+            ReadNeuron(Index, MAXCOMP, out Context, out ActiveIF, out MinIF, out Category, out Vector);
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace OblaTo.Dalnezo
         /// <param name="MinIF">Return MinIf</param>
         /// <param name="Category">Return Category</param>
         public void ReadNeuron(int Index, out byte Context, out int ActiveIF, out int MinIF, out int Category, out byte[] Vector)
-        { ReadNeuron(Index, 256, out Context, out ActiveIF, out MinIF, out Category, out Vector); }
+        { ReadNeuron(Index, MAXCOMP, out Context, out ActiveIF, out MinIF, out Category, out Vector); }
 
         /// <summary>
         /// Read one or all the neurons from the network

@@ -282,7 +282,7 @@ namespace OblaTo.Dalnezo {
 			byte[] Context; byte[,] Vec; int[] InfField; int[] Category; int[] MINIF;
 			// This one buffer is refilled for every row. Each bitmap is built from it before the
 			// next row overwrites it. Vec must have at least 256 columns per neuron.
-			byte[] vec = new byte[256];
+			byte[] vec = new byte[Constants.MAXCOMP];
 			// Read neurons
 			CM.ReadNeurons(out Context, out InfField, out MINIF, out Category, out Vec);
 			// Fill the table, and release the vector images of the rows it held
@@ -310,7 +310,7 @@ namespace OblaTo.Dalnezo {
 				// Column 6 = MINIF
 				KnView.Rows[i].Cells[6].Value = Convert.ToString(MINIF[i]);
 				// Column 1 = Vector
-				for(int j=0; j<256;j++)
+				for(int j=0; j<Constants.MAXCOMP;j++)
 					vec[j] = Vec[i,j];
 				KnView.Rows[i].Cells[1].Value = DisplayVector(vec);
 			}

@@ -486,7 +486,7 @@ namespace OblaTo.Hardware
 
             for (int j = 0; j < jCnt; j++)
             {
-                for (i = 0; i < 256; i++) { WriteBuffer[i] = (Byte)Comm.Read(Constants.MOD_CM, Constants.CM_COMP); }
+                for (i = 0; i < Constants.MAXCOMP; i++) { WriteBuffer[i] = (Byte)Comm.Read(Constants.MOD_CM, Constants.CM_COMP); }
 
                 saveData = Comm.Read(Constants.MOD_CM, Constants.CM_NCR);
                 WriteBuffer[i] = (Byte)((saveData & 0xFF00) >> 8);
